@@ -1,0 +1,23 @@
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Windows.Data;
+using ZwSoft.ZwCAD.DatabaseServices;
+
+namespace BelbeRio.Model
+{
+    public class CoodinateTreeViewModel
+    {
+        public CoodinateTreeViewModel()
+        {
+            Children = new ObservableCollection<CoodinateTreeViewModel>();
+            // The default view sorts Children by Name in ascending order, so bound trees list
+            // children by name rather than in the order they were added.
+            ICollectionView view = CollectionViewSource.GetDefaultView(Children);
+            view.SortDescriptions.Add(new SortDescription("Name", ListSortDirection.Ascending));
+        }
+        public string Name { get; set; }
+        public string DisplayName { get; set; }
+        public GeoCoordinateSystem CSInfo { get; set; }
+        public ObservableCollection<CoodinateTreeViewModel> Children { get; set; }
+    }
+}

@@ -1,0 +1,51 @@
+using System;
+using System.ComponentModel;
+using System.Reflection;
+using System.Text;
+using System.Windows.Data;
+
+namespace BelbeRio.Utility.Converters
+{
+    /// <summary>
+    /// Shows an enum value by its Description attribute, falling back to the member name; this
+    /// converter works one way only.
+    /// </summary>
+    public class EnumDescriptionConverter : IValueConverter
+    {
+        object IValueConverter.Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+                        
+            if (value is Enum testEnum)
+            {
+                string testString = GetEnumDescription(testEnum);
+                return testString;
+            }
+            else
+            {
+                return null;
+            }
+        }
+
+        object IValueConverter.ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            return null;
+        }
+
+        private string GetEnumDescription(Enum enumObj)
+        {
+            // For a flags combination or an undefined value, the ToString name has no field, so
+            // testField is null and the next line throws.
+            FieldInfo testField = enumObj.GetType().GetField(enumObj.ToString());//获取FieldInfo对象
+            object[] attributes = testField.GetCustomAttributes(false);
+            //返回所有的Attribute，有可能会有多个。
+            if (attributes.Length == 0)　　//不存在的情况下
+            {
+                return enumObj.ToString();
+            }
+            // Only the first attribute is checked; if it is not a DescriptionAttribute, attribute
+            // is null and reading Description throws.
+            DescriptionAttribute attribute = attributes[0] as DescriptionAttribute;
+            return attribute.Description;//如果存在，返回
+        }
+    }
+}

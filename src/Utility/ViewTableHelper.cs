@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ZwSoft.ZwCAD.DatabaseServices;
+using ZwSoft.ZwCAD.EditorInput;
+using ZwSoft.ZwCAD.Geometry;
+using ZwSoft.ZwCAD.PlottingServices;
+
+namespace BelbeRio.Utility
+{
+    public class ViewTableHelper
+    {
+        /// <summary>
+        /// 对象高亮显示
+        /// </summary>
+        /// <param name="editor"></param>
+        /// <param name="objectIdList"></param>
+        public static void ObjectsHighlight(Editor editor, List<ObjectId> objectIdList)
+        {
+            Database db = HostApplicationServices.WorkingDatabase;
+
+            using (Transaction trans = db.TransactionManager.StartTransaction())
+            {
+                editor.SetImpliedSelection(objectIdList.ToArray());
+                trans.Commit();
+            }
+        }
+
+        /// <summary>
+        /// 缩放对象
+        /// </summary>
+        /// <param name="editor"></param>
+        /// <param name="objectIdList"></param>
+        public static void ZoomToObjects(Editor editor, List<ObjectId> objectIdList)
+        {
+            Database db = editor.Document.Database;
+            using (Transaction trans = db.TransactionManager.StartTransaction())
+            {
+                Extents3d extents = new Extents3d();
+                bool hasExtents = false;
+                foreach (ObjectId objectId in objectIdList)
+                {
+                    Entity entity = trans.GetObject(objectId, OpenMode.ForRead) as Entity;
+                    if (entity != null)
+                    {
+                        Extents3d geometricExtents = entity.GeometricExtents;
+                        // Moves the WCS extents into the current UCS, so the view box lines up
+                        // with what the user sees.
+                        geometricExtents.TransformBy(editor.CurrentUserCoordinateSystem.Inverse());
+                        if (hasExtents)
+                        {
+                            extents.AddExtents(geometricExtents);
+                        }
+                        else
+                        {
+                            extents = geometricExtents;
+                            hasExtents = true;
+                        }
+                    }
+                }
+
+                // If no entity was found, these are the default extents of a new Extents3d.
+                Point3d min = extents.MinPoint;
+                Point3d max = extents.MaxPoint;
+                using (ViewTableRecord view = editor.GetCurrentView())
+                {
+                    // A single point or a flat object gives a height or width of zero.
+                    view.Height = Math.Abs(max.Y - min.Y);
+                    view.Width = Math.Abs(max.X - min.X);
+                    view.CenterPoint = new Point2d((max.X + min.X) / 2.0, (max.Y + min.Y) / 2.0);
+                    editor.SetCurrentView(view);
+                }
+                trans.Commit();
+            }
+        }
+
+    }
+}

@@ -1,0 +1,253 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Collections.ObjectModel;
+using BelbeRio.Utility;
+using BelbeRio.Model;
+using ZwSoft.ZwCAD.DatabaseServices;
+using ZwSoft.ZwCAD.Runtime;
+using GalaSoft.MvvmLight;
+
+namespace BelbeRio.ViewModel
+{
+    /// <summary>
+    /// View model for the new projected coordinate system dialog; most geographic fields are seeded
+    /// with WGS 1984 values and change only through GeoCSName.
+    /// </summary>
+    class VM_NewProjCoordinate:BaseViewModel
+    {
+        public ObservableCollection<CSAttributeModel> LinerUnitList { get; set; }
+        public ObservableCollection<ProjectionModel> ProjectionList { get; set; }
+        public ObservableCollection<GeoCoordinateSystem> GeoCSList { get; set; }
+        public ObservableCollection<ProjectionParaModel> ProjectionParas { get; set; }
+
+        public GeoCoordinateSystem ProjectionCS { get; set; }
+
+        string _name;
+        string _geoCSName = "GCS_WGS_1984";//投影坐标系用到的geogcs
+        string _angelUnit = "Degree";
+        double _radianPerUnit = 0.0174532925199433;
+        string _primem = "Greenwich";
+        double _positiveLongitude = 0;
+        string _datum = "D_WGS_1984";
+        string _spheroId = "WGS 1984";
+        double _longHalfAxis = 6378137;
+        double _shortHalfAxis = 6356752;
+        double _oblateness = 298.257223563;
+        string _linerUnit = "Meter";
+        double _meterPerUnit = 1;
+        string _projection = "Mercator";
+        #region Properties
+        public string Name
+        {
+            get { return _name; }
+            set
+            {
+                _name = value;
+                RaisePropertyChanged("Name");
+            }
+        }
+
+        public string GeoCSName
+        {
+            get { return _geoCSName; }
+            set
+            {
+                _geoCSName = value;
+                // Copies unit scale, meridian, datum and ellipsoid from the matching geographic
+                // system; with GeoCSList null or no match, the existing values stay.
+                var geoCS = GeoCSList?.FirstOrDefault(item => string.Compare(value, item.Id, true) == 0);
+                if (geoCS != null)
+                {
+                    RadianPerUnit = geoCS.UnitScale;
+                    Primem = geoCS.Primem;
+                    PositiveLongitude = geoCS.PositiveLongitude;
+                    Datum = geoCS.Datum.desc;
+                    SpheroId = geoCS.Ellipsoid.desc;
+                    LongHalfAxis = geoCS.Ellipsoid.equatorialRadius;
+                    ShortHalfAxis = geoCS.Ellipsoid.polarRadius;
+                    Oblateness = geoCS.Ellipsoid.flatteningRatio;
+                }
+
+                // Only GeoCSName raises change notification; the copied fields do not, so bound
+                // controls show them only when they next read them.
+                RaisePropertyChanged("GeoCSName");
+            }
+        }
+
+        public string AngelUnit
+        {
+            get { return _angelUnit; }
+            set
+            {
+                _angelUnit = value;
+            }
+        }
+
+        public double RadianPerUnit
+        {
+            get { return _radianPerUnit; }
+            set
+            {
+                _radianPerUnit = value;
+            }
+        }
+
+        public string Primem
+        {
+            get { return _primem; }
+            set
+            {
+                _primem = value;
+            }
+        }
+
+        public double PositiveLongitude
+        {
+            get { return _positiveLongitude; }
+            set
+            {
+                _positiveLongitude = value;
+            }
+        }
+
+        public string Datum
+        {
+            get { return _datum; }
+            set
+            {
+                _datum = value;
+            }
+        }
+
+        public string SpheroId
+        {
+            get { return _spheroId; }
+            set
+            {
+                _spheroId = value;
+            }
+        }
+
+        public double LongHalfAxis
+        {
+            get { return _longHalfAxis; }
+            set
+            {
+                _longHalfAxis = value;
+            }
+        }
+
+        public double ShortHalfAxis
+        {
+            get { return _shortHalfAxis; }
+            set
+            {
+                _shortHalfAxis = value;
+            }
+        }
+
+        public double Oblateness
+        {
+            get { return _oblateness; }
+            set
+            {
+                _oblateness = value;
+            }
+        }
+
+
+        public string LinerUnit
+        {
+            get { return _linerUnit; }
+            set
+            {
+                _linerUnit = value;
+                // LinerUnitList must be set before this setter runs, since it is dereferenced
+                // without a null check.
+                var linerUnit = LinerUnitList.FirstOrDefault(item => string.Compare(value, item.name, true) == 0);
+                if (null != linerUnit)
+                {
+                    double meterPerUnit;
+                    // Same parsing as the angular unit: UNIT["name", and brackets are stripped to
+                    // leave meters per unit, and a failed parse yields 0.
+                    double.TryParse(linerUnit.wkt.Replace("UNIT[\"" + value + "\",", "").Replace("]", ""), out meterPerUnit);
+                    this.MeterPerUnit = meterPerUnit;
+                }
+                RaisePropertyChanged("LinerUnit");
+            }
+        }
+
+        public double MeterPerUnit
+        {
+            get { return _meterPerUnit; }
+            set
+            {
+                _meterPerUnit = value;
+                RaisePropertyChanged("MeterPerUnit");
+            }
+        }
+
+
+
+
+        public string Projection
+        {
+            get { return _projection; }
+            // The setter discards its value, so Projection always reads "Mercator".
+            set
+            {
+            }
+        }
+
+
+
+        public BaseCommand CommandOK => new BaseCommand(CommandOK_Excuse);
+
+        public BaseCommand CommandCancel => new BaseCommand(CommandCancel_Excuse);
+        #endregion
+
+        /// <summary>
+        /// Neither argument is used; ProjectionCS and UI must be set elsewhere before OK is
+        /// pressed, because CommandOK_Excuse dereferences both.
+        /// </summary>
+        public VM_NewProjCoordinate(GeoCoordinateSystem geoCoordinateSystem, List<GeoCoordinateSystem> listGeographaCS)
+        {
+            Name = "NewProjectedCoordinate";
+            // GeoCSList is still null here, so this only stores the name and leaves the WGS 1984
+            // field defaults in place.
+            GeoCSName = "WGS_1984";
+        }
+
+        public void CommandOK_Excuse(object sender)
+        {
+            var window = this.UI as System.Windows.Window;
+            window.DialogResult = true;
+
+
+            // An AngelUnit missing from the dictionary gives the default value of the pair.
+            var u = CoordinateSystemUtility.g_Dic_CSUnit.FirstOrDefault(item => (item.Key == AngelUnit));
+
+            //和坐标相关的参数直接修改BaseCS
+            ProjectionCS.Unit = u.Value;
+            ProjectionCS.UnitScale = RadianPerUnit;
+            ProjectionCS.Primem = Primem;
+            ProjectionCS.PositiveLongitude = PositiveLongitude;
+
+
+            GeoEllipsoid geoEllipsoid = new GeoEllipsoid(SpheroId, SpheroId, LongHalfAxis, ShortHalfAxis, Oblateness, 0);
+
+            ProjectionCS.Ellipsoid = geoEllipsoid;
+            ProjectionCS.Datum = new GeoDatum(_datum, _datum);
+
+            Close();
+        }
+
+        public void CommandCancel_Excuse(object sender)
+        {
+            var window = this.UI as System.Windows.Window;
+            window.DialogResult = false;
+            Close();
+        }
+    }
+}
