@@ -1,0 +1,1 @@
+// Stand-in for the CAD host's GIS module: see README.
