@@ -15,7 +15,6 @@ using BelbeRio.ViewModel.GISLinkManagePalette;
 using ZwGeoManaged;
 using Newtonsoft.Json.Linq;
 using BelbeRio.Model.DataPersistence;
-using BelbeRio.ViewModel.ManagerInstance;
 using Application = ZwSoft.ZwCAD.ApplicationServices.Application;
 namespace BelbeRio
 {

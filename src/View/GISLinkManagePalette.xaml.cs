@@ -6,7 +6,6 @@ using System.Windows.Interop;
 using BelbeRio.Reactor;
 using BelbeRio.ViewModel;
 using BelbeRio.ViewModel.GISLinkManagePalette;
-using BelbeRio.ViewModel.ManagerInstance;
 using ZwSoft.ZwCAD.ApplicationServices;
 using ZwSoft.ZwCAD.Runtime;
 using GalaSoft.MvvmLight.Messaging;

@@ -6,6 +6,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using BelbeRio.Model;
 using BelbeRio.Model.DataPersistence;
+using BelbeRio.Properties;
+using BelbeRio.Utility.GIS.OWS;
 using ZwGeoManaged;
 
 namespace BelbeRio.ViewModel
@@ -331,6 +333,23 @@ namespace BelbeRio.ViewModel
                 // The extents are formatted as "minX,minY,maxX,maxY" with the current culture's
                 // number format.
                 return string.Format("{0},{1},{2},{3}", extents.MinPoint.X, extents.MinPoint.Y, extents.MaxPoint.X,  extents.MaxPoint.Y);
+            }
+        }
+
+        /// <summary>
+        /// The detail panel's rows for this layer: name, CRS, style and bounding box.
+        /// </summary>
+        public ObservableCollection<LayerMetadataInfo> LayerMetadataInfo
+        {
+            get
+            {
+                return new ObservableCollection<LayerMetadataInfo>
+                {
+                    new LayerMetadataInfo(BelbeRioRes.IDS_MAPCATALOGUE_NAME_LOCALNAME, LayerName),
+                    new LayerMetadataInfo(BelbeRioRes.IDS_MAPCATALOGUE_CRS_LOCALNAME, CRS),
+                    new LayerMetadataInfo(BelbeRioRes.IDS_MAPCATALOGUE_STYLE_LOCALNAME, StyleName),
+                    new LayerMetadataInfo(BelbeRioRes.IDS_MAPCATALOGUE_BOUNDING_BOX_LOCALNAME, MapExtents)
+                };
             }
         }
 

@@ -9,7 +9,6 @@ using ZwSoft.ZwCAD.Runtime;
 using System.Collections.ObjectModel;
 using BelbeRio.Model;
 using System.Windows.Controls;
-using BelbeRio.View.Usercontrols;
 using System.Windows.Input;
 using BelbeRio.Utility;
 using System.Windows.Data;

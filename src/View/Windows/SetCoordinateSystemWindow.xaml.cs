@@ -2,7 +2,6 @@ using GalaSoft.MvvmLight.Messaging;
 using System.Windows;
 using System.Windows.Controls;
 using BelbeRio.ViewModel;
-using EvnoTec.ZwCAD.Geometry;
 
 namespace BelbeRio.View.Windows
 {

@@ -100,9 +100,9 @@ namespace BelbeRio.ViewModel.AddMapWindow
                 if (null != layer)
                 {
                     string errInfo = null;
-                    // Any error text that GetMapExtents writes into errInfo is shown as the
-                    // coordinate text.
-                    this.Extent = (Extents3d)layer.GetMapExtents(ref errInfo);
+                    // The CRS that GetMapExtents gives through errInfo is shown as the coordinate
+                    // text.
+                    this.Extent = (Extents3d)layer.GetMapExtents(out errInfo);
                     this.CoordinateText = errInfo;
                     
                     SetLoadComplete();

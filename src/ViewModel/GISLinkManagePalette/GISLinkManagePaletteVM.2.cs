@@ -13,8 +13,6 @@ using ZwSoft.ZwCAD.Geometry;
 
 using ZwGeoManaged;
 using BelbeRio.Model;
-using BelbeRio.Model.Catalogue;
-using BelbeRio.Model.OGCWebServices;
 using BelbeRio.Model.DataPersistence;
 using BelbeRio.Properties;
 
@@ -24,7 +22,7 @@ namespace BelbeRio.ViewModel.GISLinkManagePalette
     /// Singleton palette model. The root list lives in MapLayerInfo, so this view model and other
     /// code share one collection.
     /// </summary>
-    public class GISLinkManagePaletteVM : ViewModelBase
+    public partial class GISLinkManagePaletteVM : ViewModelBase
     {
         private LayerTreeNode _selectedLayer;
         public bool _detailShow = true;
@@ -85,6 +83,8 @@ namespace BelbeRio.ViewModel.GISLinkManagePalette
                     // too.
                     RaisePropertyChanged("EnableImported");
                 }
+                // The refresh raises LayerMetadataInfoList, which the details panel binds to.
+                RealFreshFormFieldList();
             }
         }
 

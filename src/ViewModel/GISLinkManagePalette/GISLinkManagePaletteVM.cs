@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using BelbeRio.Utility;
-using BelbeRio.Utility.GIS.Google;
 using GalaSoft.MvvmLight.Messaging;
 using BelbeRio.Model.DataPersistence;
 using ZwSoft.ZwCAD.DatabaseServices;
@@ -14,12 +13,11 @@ using BelbeRio.Utility.GIS.OWS;
 using System.Windows;
 using ZwGeoManaged;
 using BelbeRio.Reactor;
-using BelbeRio.ViewModel.ManagerInstance;
 using BelbeRio.View;
 
 namespace BelbeRio.ViewModel.GISLinkManagePalette
 {
-    public class GISLinkManagePaletteVM : ViewModelBase
+    public partial class GISLinkManagePaletteVM
     {
         #region 成员变量
         private ObservableCollection<LayerTreeNode> _layerTreeNodes;
@@ -44,25 +42,6 @@ namespace BelbeRio.ViewModel.GISLinkManagePalette
             }
         }
 
-        private LayerTreeNode _selectedLayer;
-        /// <summary>
-        /// 选中节点（用户选择了哪个节点
-        /// </summary>
-        public LayerTreeNode SelectedLayer
-        {
-            get
-            {
-                return _selectedLayer;
-            }
-
-            // Raises no change for SelectedLayer itself. The refresh raises LayerMetadataInfoList,
-            // which the details panel binds to.
-            set
-            {
-                _selectedLayer = value;
-                RealFreshFormFieldList();
-            }
-        }
         private ObservableCollection<LayerMetadataInfo> _layerMetadataInfoList;
         public ObservableCollection<LayerMetadataInfo> LayerMetadataInfoList
         {
@@ -78,11 +57,6 @@ namespace BelbeRio.ViewModel.GISLinkManagePalette
             }
         }
         #endregion
-
-        public GISLinkManagePaletteVM()
-        {
-
-        }
 
 
 

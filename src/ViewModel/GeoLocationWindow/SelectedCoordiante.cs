@@ -14,9 +14,6 @@ using ZwSoft.ZwCAD.DatabaseServices;
 using ZwSoft.ZwCAD.Geometry;
 
 using BelbeRio.Utility;
-using BelbeRio.View.GeoLocationWindow;
-using BelbeRio.View.GeoLocation;
-using BelbeRio.View.Controls;
 using BelbeRio.Properties;
 
 namespace BelbeRio.ViewModel.GeoLocationWindow
