@@ -14,13 +14,13 @@ namespace BelbeRio.ViewModel
         private string _title;
         private bool _isProjection;
 
-        public ObservableCollection<CSAttributeModel> LinerUnitList { set; get; }
-        public ObservableCollection<ProjectionModel> ProjectionList { set; get; }
-        public ObservableCollection<CSAttributeModel> GeoCSList { set; get; }
-        public ObservableCollection<CSAttributeModel> AngelUnitList { set; get; }
-        public ObservableCollection<CSAttributeModel> PrimemList { set; get; }
-        public ObservableCollection<CSAttributeModel> DatumList { set; get; }
-        public ObservableCollection<ProjectionParaModel> ProjectionParas { set; get; }
+        public ObservableCollection<CSAttributeModel> LinerUnitList { set; get; } = new ObservableCollection<CSAttributeModel>();
+        public ObservableCollection<ProjectionModel> ProjectionList { set; get; } = new ObservableCollection<ProjectionModel>();
+        public ObservableCollection<CSAttributeModel> GeoCSList { set; get; } = new ObservableCollection<CSAttributeModel>();
+        public ObservableCollection<CSAttributeModel> AngelUnitList { set; get; } = new ObservableCollection<CSAttributeModel>();
+        public ObservableCollection<CSAttributeModel> PrimemList { set; get; } = new ObservableCollection<CSAttributeModel>();
+        public ObservableCollection<CSAttributeModel> DatumList { set; get; } = new ObservableCollection<CSAttributeModel>();
+        public ObservableCollection<ProjectionParaModel> ProjectionParas { set; get; } = new ObservableCollection<ProjectionParaModel>();
 
         public string Title
         {
@@ -84,8 +84,6 @@ namespace BelbeRio.ViewModel
             {
                 _angelUnit = value;
                 RaisePropertyChanged("AngelUnit");
-                // The lists can still be null while the constructor or initialization sets
-                // properties, so the lookup is skipped then.
                 if (AngelUnitList is null) return;
                 var selectItem = AngelUnitList.FirstOrDefault(item => string.Compare(value, item.name, true) == 0);
                 if (selectItem != null)
@@ -217,8 +215,6 @@ namespace BelbeRio.ViewModel
             set
             {
                 _linerUnit = value;
-                // Unlike the other unit setters there is no null check here. LinerUnitList must be
-                // set before this setter runs.
                 var selectItem = LinerUnitList.FirstOrDefault(item => string.Compare(value, item.name, true) == 0);
                 if (selectItem != null)
                 {

@@ -163,8 +163,6 @@ namespace BelbeRio.ViewModel
             set
             {
                 _linerUnit = value;
-                // LinerUnitList must be set before this setter runs, since it is dereferenced
-                // without a null check.
                 var linerUnit = LinerUnitList.FirstOrDefault(item => string.Compare(value, item.name, true) == 0);
                 if (null != linerUnit)
                 {
@@ -208,15 +206,24 @@ namespace BelbeRio.ViewModel
         #endregion
 
         /// <summary>
-        /// Neither argument is used; ProjectionCS and UI must be set elsewhere before OK is
-        /// pressed, because CommandOK_Excuse dereferences both.
+        /// OK writes the edited values into ProjectionCS; the geographic systems offered for
+        /// GeoCSName come from listGeographaCS.
         /// </summary>
         public VM_NewProjCoordinate(GeoCoordinateSystem geoCoordinateSystem, List<GeoCoordinateSystem> listGeographaCS)
         {
+            ProjectionCS = geoCoordinateSystem;
+            GeoCSList = new ObservableCollection<GeoCoordinateSystem>(listGeographaCS);
+            LinerUnitList = new ObservableCollection<CSAttributeModel>();
+            ProjectionParas = new ObservableCollection<ProjectionParaModel>();
             Name = "NewProjectedCoordinate";
-            // GeoCSList is still null here, so this only stores the name and leaves the WGS 1984
-            // field defaults in place.
+            // No geographic system has the Id "WGS_1984", so this only stores the name and leaves
+            // the WGS 1984 field defaults in place.
             GeoCSName = "WGS_1984";
+
+            // UI must be set before the commands run, since both cast it to a Window to set
+            // DialogResult.
+            this.UI = new View.Windows.NewProjectedCoordinateSystem();
+            UI.DataContext = this;
         }
 
         public void CommandOK_Excuse(object sender)

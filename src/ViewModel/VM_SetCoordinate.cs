@@ -409,9 +409,24 @@ namespace BelbeRio.ViewModel
 
         public BaseCommand CommandImportCS => new BaseCommand(CommandImportCS_Excute);
 
+        /// <summary>
+        /// Imports a coordinate system from a WKT file (.prj) as a custom system.
+        /// </summary>
         public void CommandImportCS_Excute(object sender)
         {
-
+            System.Windows.Forms.OpenFileDialog ofd = new System.Windows.Forms.OpenFileDialog();
+            ofd.Filter = "WKT (*.prj)|*.prj";
+            ofd.RestoreDirectory = true;
+            if (ofd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            {
+                GeoCoordinateSystem csInfo = GeoCoordinateSystem.Create(File.ReadAllText(ofd.FileName));
+                if (csInfo == null)
+                {
+                    WindowManager.ErrorMessageWindow(Properties.BelbeRioRes.IDS_MAPCATALOGUE_UNVALID_INPUT_LOCALNAME);
+                    return;
+                }
+                csInfo.AddToCustomCoordinate();
+            }
         }
 
         // constructor
@@ -582,8 +597,11 @@ namespace BelbeRio.ViewModel
             ListUnit = new List<string>();
             // 枚举所有坐标系统并加载到控件中
             GeoCoordinateSystemCategory[] allCsCat = GeoCoordinateSystemCategory.createAll();
+            // The geographic systems are kept for the new projected system dialog.
+            m_listGeographaCS = new List<GeoCoordinateSystem>();
             foreach (GeoCoordinateSystemCategory csCat in allCsCat)
             {
+                InitGeographaCSList(new ObservableCollection<CoodinateTreeViewModel>(ConverCateGoryToTree(csCat)));
                 int csCout = csCat.NumOfCoordinateSystem();
                 for (int i = 0; i < csCout; i++)
                 {
