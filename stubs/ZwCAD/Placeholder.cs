@@ -1,1 +1,0 @@
-// Stand-in for the CAD host's .NET API: see README.
