@@ -25,3 +25,9 @@ namespace ZwSoft.ZwCAD.Internal
         public static void SaveThumbnailEx(DatabaseServices.Database db, bool updateThumbnail, bool zoomExtents) { }
     }
 }
+
+namespace ZwSoft.ZwCAD.PlottingServices
+{
+    // The plug-in names this namespace but calls nothing in it: an internal type makes it exist.
+    internal static class NamespaceMarker { }
+}
