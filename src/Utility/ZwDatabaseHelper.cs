@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 using ZwSoft.ZwCAD.DatabaseServices;
-using System.Collections.Concurrent;
 using System.Collections.Specialized;
-using System.Threading.Tasks;
 
 namespace BelbeRio.Utility
 {
@@ -304,7 +302,7 @@ namespace BelbeRio.Utility
             using (Transaction pTrans = db.TransactionManager.StartTransaction())
             {
                 BlockTableRecord pModelSpace = pTrans.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(db), OpenMode.ForRead) as BlockTableRecord;
-                ConcurrentBag<OrderedDictionary> srcData = new ConcurrentBag<OrderedDictionary>();
+                List<OrderedDictionary> srcData = new List<OrderedDictionary>();
 
                 List<Entity> cEntitiesList = new List<Entity>();
                 foreach (ObjectId cID in pModelSpace)
@@ -313,13 +311,10 @@ namespace BelbeRio.Utility
                     cEntitiesList.Add(ent);  
                 }
 
-                // The ConcurrentBag gives no order, so the rows in srcFieldsData do not follow
-                // drawing order.
-                Parallel.ForEach(cEntitiesList, entity =>
+                foreach (Entity entity in cEntitiesList)
                 {
                     GetEntityXData(strAppName, entity, ref srcData);
                 }
-                );
 
                 srcFieldsData = srcData.ToList();
             }
@@ -336,7 +331,7 @@ namespace BelbeRio.Utility
         /// <param name="strAppName">PMA|ZGIS</param>
         /// <param name="entity"></param>
         /// <param name="srcData"></param>
-        private static void GetEntityXData(String strAppName, Entity entity, ref ConcurrentBag<OrderedDictionary> srcData, long iFid = -1, bool bNeedFid = false)
+        private static void GetEntityXData(String strAppName, Entity entity, ref List<OrderedDictionary> srcData, long iFid = -1, bool bNeedFid = false)
         {
             ResultBuffer resBuf = entity.GetXDataForApplication(strAppName);
             if (null != resBuf)
