@@ -42,17 +42,13 @@ namespace ZwSoft.ZwCAD.ApplicationServices.Core
             _systemVariables[name] = value;
             if (!Equals(old, value))
             {
-                SystemVariableChanged?.Invoke(null, new SystemVariableChangedEventArgs(name, true));
+                SystemVariableChanged?.Invoke(null, new SystemVariableChangedEventArgs(name));
             }
         }
 
         /// <summary>No window can be shown here: the window is not opened and the result is null.</summary>
         public static bool? ShowModalWindow(IntPtr owner, System.Windows.Window formToShow) => null;
 
-        public static IntPtr GetMainOwner() => MainWindow.Handle;
-
-        /// <summary>Help can't be shown here: nothing happens.</summary>
-        public static void InvokeHelp(string helpFile, string helpTopic) { }
     }
 }
 
@@ -74,17 +70,18 @@ namespace ZwSoft.ZwCAD.ApplicationServices
         public static object GetSystemVariable(string name) => Core.Application.GetSystemVariable(name);
         public static void SetSystemVariable(string name, object value) => Core.Application.SetSystemVariable(name, value);
         public static bool? ShowModalWindow(IntPtr owner, System.Windows.Window formToShow) => Core.Application.ShowModalWindow(owner, formToShow);
-        public static IntPtr GetMainOwner() => Core.Application.GetMainOwner();
-        public static void InvokeHelp(string helpFile, string helpTopic) => Core.Application.InvokeHelp(helpFile, helpTopic);
+        public static IntPtr GetMainOwner() => Core.Application.MainWindow.Handle;
+
+        /// <summary>Help can't be shown here: nothing happens.</summary>
+        public static void InvokeHelp(string helpFile, string helpTopic) { }
     }
 
     public delegate void SystemVariableChangedEventHandler(object sender, SystemVariableChangedEventArgs e);
 
     public class SystemVariableChangedEventArgs : EventArgs
     {
-        public SystemVariableChangedEventArgs(string name, bool changed) { Name = name; Changed = changed; }
+        public SystemVariableChangedEventArgs(string name) { Name = name; }
         public string Name { get; }
-        public bool Changed { get; }
     }
 
     public delegate void DocumentCollectionEventHandler(object sender, DocumentCollectionEventArgs e);
@@ -111,7 +108,6 @@ namespace ZwSoft.ZwCAD.ApplicationServices
 
         public Document MdiActiveDocument { get; private set; }
         public Document CurrentDocument => MdiActiveDocument;
-        public int Count => _documents.Count;
 
         public event DocumentCollectionEventHandler DocumentToBeDeactivated;
         public event DocumentCollectionEventHandler DocumentActivated;
@@ -146,13 +142,8 @@ namespace ZwSoft.ZwCAD.ApplicationServices
 
         public DocumentLock LockDocument() => new DocumentLock();
 
-        /// <summary>Commands are not run here: the text is kept as the last string sent.</summary>
-        public void SendStringToExecute(string command, bool activate, bool wrapUpInactiveDoc, bool echoCommand)
-        {
-            LastStringSent = command;
-        }
-
-        public string LastStringSent { get; private set; }
+        /// <summary>Commands can't be run here: nothing happens.</summary>
+        public void SendStringToExecute(string command, bool activate, bool wrapUpInactiveDoc, bool echoCommand) { }
     }
 
     public class DocumentLock : IDisposable
@@ -165,10 +156,10 @@ namespace ZwSoft.ZwCAD.ApplicationServices
     public delegate void MultiDocWindowFloatedEventHandler(object sender, DocumentWindowFloatedEventArgs e);
     public delegate void MultiDocWindowDockedEventHandler(object sender, DocumentWindowDockedEventArgs e);
 
-    /// <summary>The drawing windows; they never float or dock here.</summary>
+    /// <summary>The drawing windows; they never float or dock here, so handlers are not kept.</summary>
     public class DocumentWindowCollection
     {
-        public event MultiDocWindowFloatedEventHandler DocumentWindowFloated;
-        public event MultiDocWindowDockedEventHandler DocumentWindowDocked;
+        public event MultiDocWindowFloatedEventHandler DocumentWindowFloated { add { } remove { } }
+        public event MultiDocWindowDockedEventHandler DocumentWindowDocked { add { } remove { } }
     }
 }

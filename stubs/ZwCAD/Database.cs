@@ -45,7 +45,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 
         public static ObjectId Null => default(ObjectId);
         public bool IsNull => _obj == null;
-        public bool IsErased => _obj != null && _obj.IsErased;
         public Handle Handle => _obj == null ? default(Handle) : _obj.Handle;
         public Database Database => _obj?.Database;
         public DBObject GetObject(OpenMode mode) => _obj;
@@ -54,7 +53,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         public static bool operator !=(ObjectId a, ObjectId b) => !ReferenceEquals(a._obj, b._obj);
         public override bool Equals(object obj) => obj is ObjectId id && id == this;
         public override int GetHashCode() => _obj == null ? 0 : _obj.GetHashCode();
-        public override string ToString() => _obj == null ? "(0)" : "(" + Handle.Value + ")";
     }
 
     public class ObjectIdCollection : IEnumerable<ObjectId>
@@ -72,7 +70,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         public TypedValue(int typeCode, object value) { TypeCode = (short)typeCode; Value = value; }
         public short TypeCode { get; }
         public object Value { get; }
-        public override string ToString() => "(" + TypeCode + "," + Value + ")";
     }
 
     public class ResultBuffer : IEnumerable, IDisposable
@@ -114,7 +111,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         private readonly List<KeyValuePair<string, List<TypedValue>>> _xdata = new List<KeyValuePair<string, List<TypedValue>>>();
 
         public ObjectId Id { get; private set; }
-        public ObjectId ObjectId => Id;
         public Handle Handle { get; private set; }
         public Database Database { get; private set; }
         public bool IsErased { get; private set; }
@@ -193,8 +189,8 @@ namespace ZwSoft.ZwCAD.DatabaseServices
     }
 
     /// <summary>
-    /// A drawing kept in memory: its block table with model space, layer table (layer "0"),
-    /// registered applications table and named objects dictionary.
+    /// A drawing kept in memory: its block table with model space, registered applications table
+    /// and named objects dictionary.
     /// </summary>
     public class Database : IDisposable
     {
@@ -207,9 +203,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
             BlockTableId = Add(blockTable);
             var modelSpace = new BlockTableRecord { Name = BlockTableRecord.ModelSpace };
             blockTable.Add(modelSpace);
-            var layerTable = new LayerTable();
-            LayerTableId = Add(layerTable);
-            layerTable.Add(new LayerTableRecord { Name = "0" });
             RegAppTableId = Add(new RegAppTable());
             NamedObjectsDictionaryId = Add(new DBDictionary());
             TransactionManager = new TransactionManager(this);
@@ -228,7 +221,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         internal IEnumerable<DBObject> Objects => _objects.Where(o => !o.IsErased);
 
         public ObjectId BlockTableId { get; }
-        public ObjectId LayerTableId { get; }
         public ObjectId RegAppTableId { get; }
         public ObjectId NamedObjectsDictionaryId { get; }
         public TransactionManager TransactionManager { get; }
@@ -256,10 +248,9 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         /// <summary>Lower corner of the model space entities' extents.</summary>
         public Point3d Extmin => ModelExtents()?.MinPoint ?? new Point3d(1e20, 1e20, 1e20);
 
-        /// <summary>Saving and reading DWG files can't be done here: the calls only keep the file name.</summary>
-        public string Filename { get; private set; } = "";
-        public void SaveAs(string fileName, DwgVersion version) { Filename = fileName; }
-        public void ReadDwgFile(string fileName, FileOpenMode mode, bool allowCPConversion, string password) { Filename = fileName; }
+        /// <summary>DWG files can't be saved or read here: nothing is written or read.</summary>
+        public void SaveAs(string fileName, DwgVersion version) { }
+        public void ReadDwgFile(string fileName, FileOpenMode mode, bool allowCPConversion, string password) { }
         public void CloseInput(bool closeFile) { }
 
         public void Dispose() { }
@@ -302,7 +293,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
     {
         private readonly Dictionary<string, DBObject> _entries = new Dictionary<string, DBObject>(StringComparer.OrdinalIgnoreCase);
 
-        public int Count => _entries.Count;
         public bool Contains(string key) => _entries.ContainsKey(key);
         public ObjectId GetAt(string key) => _entries[key].Id;
 
@@ -337,7 +327,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
     {
         private readonly List<SymbolTableRecord> _records = new List<SymbolTableRecord>();
 
-        public bool Has(string name) => _records.Any(r => string.Equals(r.Name, name, StringComparison.OrdinalIgnoreCase));
         public ObjectId this[string name] => _records.First(r => string.Equals(r.Name, name, StringComparison.OrdinalIgnoreCase)).Id;
 
         public ObjectId Add(SymbolTableRecord record)
@@ -351,7 +340,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
     }
 
     public class BlockTable : SymbolTable { }
-    public class LayerTable : SymbolTable { }
     public class RegAppTable : SymbolTable { }
     public class RegAppTableRecord : SymbolTableRecord { }
 
@@ -370,7 +358,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         public ObjectId AppendEntity(Entity entity)
         {
             Database.Add(entity);
-            entity.BlockId = Id;
             _entities.Add(entity);
             return entity.Id;
         }

@@ -58,8 +58,6 @@ namespace ZwSoft.ZwCAD.EditorInput
 
         public void WriteMessage(string message) { Console.Out.Write(message); }
 
-        public void WriteMessage(string format, params object[] args) { Console.Out.Write(format, args); }
-
         /// <summary>
         /// Prints the prompt and reads one line: OK with the keyword as declared when the line names
         /// one (any case), else Error; Cancel at the end of input.

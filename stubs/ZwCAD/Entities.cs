@@ -13,7 +13,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
     {
         public string Layer { get; set; } = "0";
         public ObjectId LayerId { get; set; }
-        public ObjectId BlockId { get; internal set; }
         public Color Color { get; set; }
         public string Linetype { get; set; } = "ByLayer";
         public double LinetypeScale { get; set; } = 1;
@@ -28,8 +27,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 
     public class DBPoint : Entity
     {
-        public DBPoint() { }
-        public DBPoint(Point3d position) { Position = position; }
         public Point3d Position { get; set; }
         public override Extents3d GeometricExtents => new Extents3d(Position, Position);
         public override void TransformBy(Matrix3d transform) { Position = Position.TransformBy(transform); }

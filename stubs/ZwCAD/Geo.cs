@@ -48,14 +48,13 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         public GeoEllipsoid(string name, string desc, double equatorialRadius, double polarRadius, double flatteningRatio, double eccentricity)
         {
             this.name = name; this.desc = desc; this.equatorialRadius = equatorialRadius;
-            this.polarRadius = polarRadius; this.flatteningRatio = flatteningRatio; this.eccentricity = eccentricity;
+            this.polarRadius = polarRadius; this.flatteningRatio = flatteningRatio;
         }
         public string name { get; }
         public string desc { get; }
         public double equatorialRadius { get; }
         public double polarRadius { get; }
         public double flatteningRatio { get; }
-        public double eccentricity { get; }
     }
 
     public class GeoProjectionParameter
@@ -142,7 +141,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
             Catalogue().Where(c => point.X >= c._area[0] && point.Y >= c._area[1] && point.X <= c._area[2] && point.Y <= c._area[3]).ToArray();
 
         /// <summary>The system as WKT (ESRI style), from its current values.</summary>
-        public string WKT
+        internal string WKT
         {
             get
             {
@@ -291,14 +290,13 @@ namespace ZwSoft.ZwCAD.DatabaseServices
     public class GeoCoordinateSystemCategory
     {
         private readonly List<GeoCoordinateSystem> _systems;
-        private GeoCoordinateSystemCategory(string name, List<GeoCoordinateSystem> systems) { Name = name; _systems = systems; }
+        private GeoCoordinateSystemCategory(List<GeoCoordinateSystem> systems) { _systems = systems; }
 
-        public string Name { get; }
         public int NumOfCoordinateSystem() => _systems.Count;
         public GeoCoordinateSystem getCoordinateSystemAt(int index) => _systems[index];
 
         public static GeoCoordinateSystemCategory[] createAll() =>
-            GeoCoordinateSystem.Catalogue().GroupBy(c => c.CatMajor).Select(g => new GeoCoordinateSystemCategory(g.Key, g.ToList())).ToArray();
+            GeoCoordinateSystem.Catalogue().GroupBy(c => c.CatMajor).Select(g => new GeoCoordinateSystemCategory(g.ToList())).ToArray();
     }
 
     /// <summary>Converts points between EPSG 4326 (longitude, latitude) and EPSG 3857 (spherical Web Mercator).</summary>

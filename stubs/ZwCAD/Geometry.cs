@@ -8,7 +8,6 @@ namespace ZwSoft.ZwCAD.Geometry
         public Point2d(double x, double y) { X = x; Y = y; }
         public double X { get; }
         public double Y { get; }
-        public override string ToString() => $"({X},{Y})";
     }
 
     public struct Vector2d
@@ -36,8 +35,6 @@ namespace ZwSoft.ZwCAD.Geometry
 
         public static Vector3d operator -(Point3d a, Point3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         public static Point3d operator +(Point3d p, Vector3d v) => new Point3d(p.X + v.X, p.Y + v.Y, p.Z + v.Z);
-        public static Point3d operator -(Point3d p, Vector3d v) => new Point3d(p.X - v.X, p.Y - v.Y, p.Z - v.Z);
-        public static Point3d operator *(Point3d p, double s) => new Point3d(p.X * s, p.Y * s, p.Z * s);
         public static Point3d operator /(Point3d p, double s) => new Point3d(p.X / s, p.Y / s, p.Z / s);
         public static bool operator ==(Point3d a, Point3d b) => a.X == b.X && a.Y == b.Y && a.Z == b.Z;
         public static bool operator !=(Point3d a, Point3d b) => !(a == b);
@@ -60,7 +57,6 @@ namespace ZwSoft.ZwCAD.Geometry
         public double Length => Math.Sqrt(X * X + Y * Y + Z * Z);
 
         public static Vector3d operator -(Vector3d a, Vector3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
-        public static Vector3d operator +(Vector3d a, Vector3d b) => new Vector3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
 
         /// <summary>Unsigned angle between the vectors, 0 to π.</summary>
         public double GetAngleTo(Vector3d v)
@@ -87,7 +83,7 @@ namespace ZwSoft.ZwCAD.Geometry
 
         private double[] M => _m ?? new double[] { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1 };
 
-        public static Matrix3d Identity => new Matrix3d(null);
+        internal static Matrix3d Identity => new Matrix3d(null);
 
         public static Matrix3d Displacement(Vector3d v) =>
             new Matrix3d(new double[] { 1, 0, 0, v.X, 0, 1, 0, v.Y, 0, 0, 1, v.Z, 0, 0, 0, 1 });
@@ -116,16 +112,6 @@ namespace ZwSoft.ZwCAD.Geometry
             }
             m[15] = 1;
             return new Matrix3d(m);
-        }
-
-        public static Matrix3d operator *(Matrix3d a, Matrix3d b)
-        {
-            double[] x = a.M, y = b.M, r = new double[16];
-            for (int i = 0; i < 4; i++)
-                for (int j = 0; j < 4; j++)
-                    for (int k = 0; k < 4; k++)
-                        r[i * 4 + j] += x[i * 4 + k] * y[k * 4 + j];
-            return new Matrix3d(r);
         }
 
         /// <summary>Inverse of the affine transform (linear part inverted by cofactors).</summary>

@@ -28,9 +28,8 @@ namespace ZwSoft.ZwCAD.Windows
     {
         private bool _visible;
 
-        public PaletteSet(string name) { Name = name; }
+        public PaletteSet(string name) { }
 
-        public string Name { get; }
         public Icon LightThemedIcon { get; set; }
         public Icon LargeLightThemedIcon { get; set; }
         public Icon DarkThemedIcon { get; set; }
