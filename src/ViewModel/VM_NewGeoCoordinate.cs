@@ -282,7 +282,7 @@ namespace BelbeRio.ViewModel
             // UI must be set before the commands run, since both cast it to a Window to set
             // DialogResult.
             this.UI = new View.Windows.NewGeoCoorninateSystemWindow();
-            UI.DataContext = this;
+            ((View.Windows.NewGeoCoorninateSystemWindow)UI).DataContext = this;
         }
         #endregion
 

@@ -223,7 +223,7 @@ namespace BelbeRio.ViewModel
             // UI must be set before the commands run, since both cast it to a Window to set
             // DialogResult.
             this.UI = new View.Windows.NewProjectedCoordinateSystem();
-            UI.DataContext = this;
+            ((View.Windows.NewProjectedCoordinateSystem)UI).DataContext = this;
         }
 
         public void CommandOK_Excuse(object sender)
