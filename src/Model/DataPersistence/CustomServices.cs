@@ -206,9 +206,9 @@ namespace BelbeRio.Model.DataPersistence
                 string path = getFilePath();
                 if (!File.Exists(path))
                 {
-                    // Creates the missing file, then disposes it at once so the decrypt step can
-                    // open it.
-                    File.Create(path).Dispose();
+                    // Creates the missing file holding an encrypted empty text, which the decrypt
+                    // step reads back as no services: an empty file is no valid ciphertext.
+                    EncryptConfig.encryptAndSaveToFile("", path);
                 }
 
                 string jsonStr = null;
