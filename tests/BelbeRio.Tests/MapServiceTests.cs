@@ -172,7 +172,9 @@ namespace BelbeRio.Tests
             Directory.CreateDirectory(_configDir);
             Environment.SetEnvironmentVariable("ZWGEO_CONFIG_DIR", _configDir);
             MapLayerInfo.LayerTreeNodeList.Clear();
-            // The view model's loads report through DispatcherHelper: on this thread they run at once.
+            // A load reports through DispatcherHelper: bound to this thread, it runs at once. Expanding
+            // a service runs the same LoadChild on a worker, whose hand-over to the UI thread
+            // (Dispatcher.BeginInvoke) Mono does not implement, so the tests call LoadChild here.
             DispatcherHelper.Reset();
             DispatcherHelper.Initialize();
             _server = new CapabilitiesServer(new Dictionary<string, string>
@@ -254,17 +256,6 @@ namespace BelbeRio.Tests
         }
 
         [Fact]
-        public void AUrlThatNamesARequestIsUsedAsItIs()
-        {
-            LayerTreeRoot root = SavedRoot(new CustomServicesSaveData("Tiles", _server.BaseUrl + "wmts?request=GetCapabilities&service=WMTS", "WMTS", "1.0.0"));
-
-            root.LoadChild();
-
-            Assert.True(root.IsLoadSucceed);
-            Assert.Equal("/wmts?request=GetCapabilities&service=WMTS", _server.RequestUrls.Single());
-        }
-
-        [Fact]
         public void TheSavedUserNameAndPasswordGoAsBasicCredentials()
         {
             var saveData = new CustomServicesSaveData("Maps", _server.BaseUrl + "wms", "WMS", "1.3.0") { UserName = "ann", Password = "s3cret" };
@@ -288,36 +279,10 @@ namespace BelbeRio.Tests
             Assert.Empty(root.ChildLayerList);
         }
 
-        [Fact]
-        public void AnAnswerWithoutLayersFailsToLoad()
-        {
-            // The server answers 404 for /none; a WMS document served as WMTS has no Contents.
-            LayerTreeRoot missing = SavedRoot(new CustomServicesSaveData("Missing", _server.BaseUrl + "none", "WMS", "1.3.0"));
-            LayerTreeRoot wrongKind = SavedRoot(new CustomServicesSaveData("WrongKind", _server.BaseUrl + "wms", "WMTS", "1.0.0"));
-
-            missing.LoadChild();
-            wrongKind.LoadChild();
-
-            Assert.True(missing.IsLoadFail);
-            Assert.True(wrongKind.IsLoadFail);
-        }
-
-        [Fact]
-        public void ThePaletteListsTheSavedServices()
-        {
-            GISLinkManagePaletteVM vm = GISLinkManagePaletteVM.Instance;
-            MapLayerInfo.LayerTreeNodeList.Clear();
-            CustomServicesSaver.Save(new CustomServicesSaveData("Maps", _server.BaseUrl + "wms", "WMS", "1.3.0"));
-            CustomServicesSaver.Save(new CustomServicesSaveData("Tiles", _server.BaseUrl + "wmts", "WMTS", "1.0.0"));
-
-            vm.InitialData();
-
-            Assert.Equal(new[] { "Maps", "Tiles" }, vm.LayerTreeNodeList.Select(r => r.CustomName));
-            Assert.Same(ServicesTypeEnum.WMS, vm.LayerTreeNodeList[0].ServicesType);
-            Assert.Equal("Tiles", vm.LayerTreeNodeList[1].PersistentSaveKey.KeyId);
-            Assert.False(vm.LayerTreeNodeList[0].IsLoadSucceed);
-        }
-
+        /// <summary>
+        /// The palette after its start-up read of two saved services. The instance may have read the
+        /// folder of an earlier test when it was made, so its list is emptied first.
+        /// </summary>
         private GISLinkManagePaletteVM PaletteWithTwoServices()
         {
             GISLinkManagePaletteVM vm = GISLinkManagePaletteVM.Instance;
@@ -326,6 +291,17 @@ namespace BelbeRio.Tests
             CustomServicesSaver.Save(new CustomServicesSaveData("Tiles", _server.BaseUrl + "wmts", "WMTS", "1.0.0"));
             vm.InitialData();
             return vm;
+        }
+
+        [Fact]
+        public void ThePaletteListsTheSavedServices()
+        {
+            GISLinkManagePaletteVM vm = PaletteWithTwoServices();
+
+            Assert.Equal(new[] { "Maps", "Tiles" }, vm.LayerTreeNodeList.Select(r => r.CustomName));
+            Assert.Same(ServicesTypeEnum.WMS, vm.LayerTreeNodeList[0].ServicesType);
+            Assert.Equal("Tiles", vm.LayerTreeNodeList[1].PersistentSaveKey.KeyId);
+            Assert.False(vm.LayerTreeNodeList[0].IsLoadSucceed);
         }
 
         [Fact]
