@@ -36,7 +36,8 @@ namespace BelbeRio.Example
                     object result = command.Invoke(null, null);
                     if (command.ReturnType != typeof(void))
                     {
-                        Console.WriteLine(result ?? "null");
+                        // The editor's messages end without a line break, as on the host's command line.
+                        Console.WriteLine(Environment.NewLine + (result ?? "null"));
                     }
                 }
                 catch (TargetInvocationException e)
