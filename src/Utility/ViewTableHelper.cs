@@ -4,7 +4,6 @@ using System.Linq;
 using ZwSoft.ZwCAD.DatabaseServices;
 using ZwSoft.ZwCAD.EditorInput;
 using ZwSoft.ZwCAD.Geometry;
-using ZwSoft.ZwCAD.PlottingServices;
 
 namespace BelbeRio.Utility
 {

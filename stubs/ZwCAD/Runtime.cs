@@ -1,5 +1,5 @@
 // Stands in for the CAD host's .NET API: plug-in loading and host errors (ZwSoft.ZwCAD.Runtime,
-// ZwSoft.ZwCAD.Internal, ZwSoft.ZwCAD.PlottingServices).
+// ZwSoft.ZwCAD.Internal).
 namespace ZwSoft.ZwCAD.Runtime
 {
     /// <summary>A plug-in's entry point: the host calls Initialize on load and Terminate on exit.</summary>
@@ -24,10 +24,4 @@ namespace ZwSoft.ZwCAD.Internal
         /// <summary>Thumbnails are not drawn here.</summary>
         public static void SaveThumbnailEx(DatabaseServices.Database db, bool updateThumbnail, bool zoomExtents) { }
     }
-}
-
-namespace ZwSoft.ZwCAD.PlottingServices
-{
-    // The plug-in names this namespace but calls nothing in it: an internal type makes it exist.
-    internal static class NamespaceMarker { }
 }
