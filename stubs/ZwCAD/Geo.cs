@@ -124,6 +124,8 @@ namespace ZwSoft.ZwCAD.DatabaseServices
             if (string.IsNullOrWhiteSpace(text)) return null;
             GeoCoordinateSystem cs = Catalogue().FirstOrDefault(c => c.Id == text || c.Code == text);
             if (cs != null) return cs;
+            // A custom system saved with AddToCustomCoordinate is found by its name too.
+            text = ReadCustomEntries(out _).FirstOrDefault(e => e.Name == text)?.Content ?? text;
             try
             {
                 cs = FromWkt(text);
@@ -171,24 +173,27 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         /// </summary>
         public void AddToCustomCoordinate()
         {
+            List<CustomEntry> entries = ReadCustomEntries(out string path);
+            entries.Add(new CustomEntry { Name = Name, Content = WKT });
+            using (var stream = File.Create(path))
+            {
+                new DataContractJsonSerializer(typeof(List<CustomEntry>)).WriteObject(stream, entries);
+            }
+        }
+
+        private static List<CustomEntry> ReadCustomEntries(out string path)
+        {
             string dir = Environment.GetEnvironmentVariable("ZWGEO_CONFIG_DIR");
             if (string.IsNullOrEmpty(dir)) dir = Path.GetDirectoryName(typeof(GeoCoordinateSystem).Assembly.Location);
-            string path = Path.Combine(dir, "CustomCoordinateSystem.json");
-            var serializer = new DataContractJsonSerializer(typeof(List<CustomEntry>));
-            List<CustomEntry> entries = null;
+            path = Path.Combine(dir, "CustomCoordinateSystem.json");
             if (File.Exists(path))
             {
                 using (var stream = File.OpenRead(path))
                 {
-                    if (stream.Length > 0) entries = (List<CustomEntry>)serializer.ReadObject(stream);
+                    if (stream.Length > 0) return (List<CustomEntry>)new DataContractJsonSerializer(typeof(List<CustomEntry>)).ReadObject(stream);
                 }
             }
-            entries = entries ?? new List<CustomEntry>();
-            entries.Add(new CustomEntry { Name = Name, Content = WKT });
-            using (var stream = File.Create(path))
-            {
-                serializer.WriteObject(stream, entries);
-            }
+            return new List<CustomEntry>();
         }
 
         /// <summary>Builds a system from GEOGCS[...] or PROJCS[...] text; FormatException if it is neither.</summary>
