@@ -435,7 +435,6 @@ namespace BelbeRio.ViewModel
             IsSelectCS = isSelectCS;
             var Window = new View.Windows.SetCoordinateSystemWindow();
             this.UI = Window;
-            Window.DataContext = this;
 
             CSDetail = new VM_CSDetail();
             CoordinateSystems = new ObservableCollection<CSDataGridModel>();
@@ -487,6 +486,8 @@ namespace BelbeRio.ViewModel
                     this.CurrentUnitsName = UnitsModel.g_dicUnits[units].Name;
                 }
             }
+            // Bound last: the lists filled above raise no change of their own.
+            Window.DataContext = this;
         }
         /// <summary>
         /// This variant lists only the systems returned for the given longitude and latitude, does
@@ -500,7 +501,6 @@ namespace BelbeRio.ViewModel
             SelectLatitude = latitude;
             var Window = new View.Windows.SetCoordinateSystemWindow();
             UI = Window;
-            Window.DataContext = this;
 
             CSDetail = new VM_CSDetail();
             CoordinateSystems = new ObservableCollection<CSDataGridModel>();
@@ -544,6 +544,8 @@ namespace BelbeRio.ViewModel
                     this.CurrentUnitsName = UnitsModel.g_dicUnits[units].Name;
                 }
             }
+            // Bound last: the lists filled above raise no change of their own.
+            Window.DataContext = this;
         }
         private void InitCoordinateSystemByPoint(Point3d point)
         {
