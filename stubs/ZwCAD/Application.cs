@@ -142,8 +142,8 @@ namespace ZwSoft.ZwCAD.ApplicationServices
 
         public DocumentLock LockDocument() => new DocumentLock();
 
-        /// <summary>Commands can't be run here: nothing happens.</summary>
-        public void SendStringToExecute(string command, bool activate, bool wrapUpInactiveDoc, bool echoCommand) { }
+        /// <summary>Commands can't be run here: the text goes to standard output, where the host would run it.</summary>
+        public void SendStringToExecute(string command, bool activate, bool wrapUpInactiveDoc, bool echoCommand) => Console.Write(command);
     }
 
     public class DocumentLock : IDisposable
