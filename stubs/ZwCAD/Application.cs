@@ -98,31 +98,35 @@ namespace ZwSoft.ZwCAD.ApplicationServices
     /// </summary>
     public class DocumentCollection
     {
-        private readonly List<Document> _documents = new List<Document>();
+        private Document _active = new Document("Drawing1.dwg");
 
-        internal DocumentCollection()
+        internal DocumentCollection() { }
+
+        /// <summary>
+        /// Making another document active raises DocumentToBeDeactivated for the old document,
+        /// then DocumentActivated for the new one.
+        /// </summary>
+        public Document MdiActiveDocument
         {
-            MdiActiveDocument = new Document("Drawing1.dwg");
-            _documents.Add(MdiActiveDocument);
+            get { return _active; }
+            set
+            {
+                if (value == _active) return;
+                DocumentToBeDeactivated?.Invoke(this, new DocumentCollectionEventArgs(_active));
+                _active = value;
+                DocumentActivated?.Invoke(this, new DocumentCollectionEventArgs(value));
+            }
         }
-
-        public Document MdiActiveDocument { get; private set; }
         public Document CurrentDocument => MdiActiveDocument;
 
         public event DocumentCollectionEventHandler DocumentToBeDeactivated;
         public event DocumentCollectionEventHandler DocumentActivated;
 
-        /// <summary>
-        /// Opens a new empty drawing named fileName and makes it active: raises
-        /// DocumentToBeDeactivated for the old document, then DocumentActivated for the new one.
-        /// </summary>
+        /// <summary>Opens a new empty drawing named fileName and makes it the active one.</summary>
         public Document Add(string fileName)
         {
             var document = new Document(fileName);
-            _documents.Add(document);
-            DocumentToBeDeactivated?.Invoke(this, new DocumentCollectionEventArgs(MdiActiveDocument));
             MdiActiveDocument = document;
-            DocumentActivated?.Invoke(this, new DocumentCollectionEventArgs(document));
             return document;
         }
     }

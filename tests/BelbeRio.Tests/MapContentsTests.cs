@@ -90,26 +90,17 @@ namespace BelbeRio.Tests
             List<ZwOWSManagedLayerData> layers = ImportServiceLayers();
             ZwOWSManagedMapData.SetLayerShowStatus(layers[1], false);
             ZwOWSManagedMapData.SetLayerDynamicStatus(layers[1], true);
-            // The next drawing opens with a map layer of its own: this handler, attached before the
-            // reactor's, imports it as the drawing becomes active.
-            DocumentCollectionEventHandler opensWithAMap = (sender, e) => ZwOWSManagedMapData.AddLayer(ServiceLayers()[1]);
-            Application.DocumentManager.DocumentActivated += opensWithAMap;
-            try
-            {
-                Commands.InitPaletteRector();
+            Document mapped = Application.DocumentManager.MdiActiveDocument;
+            var expected = new[] { ("Rivers", true, false), ("Highways", false, true) };
 
-                Assert.Equal(new[] { ("Rivers", true, false), ("Highways", false, true) },
-                             ImportedLayers.CurrDocLayerInfoList.Select(i => (i.LayerName, i.Visibility, i.IsDynamic)));
+            Commands.InitPaletteRector();
+            Assert.Equal(expected, ImportedLayers.CurrDocLayerInfoList.Select(i => (i.LayerName, i.Visibility, i.IsDynamic)));
 
-                Application.DocumentManager.Add("Other.dwg");
+            Application.DocumentManager.Add("Other.dwg");
+            Assert.Empty(ImportedLayers.CurrDocLayerInfoList);
 
-                Assert.Equal(new[] { ("Highways", true, false) },
-                             ImportedLayers.CurrDocLayerInfoList.Select(i => (i.LayerName, i.Visibility, i.IsDynamic)));
-            }
-            finally
-            {
-                Application.DocumentManager.DocumentActivated -= opensWithAMap;
-            }
+            Application.DocumentManager.MdiActiveDocument = mapped;
+            Assert.Equal(expected, ImportedLayers.CurrDocLayerInfoList.Select(i => (i.LayerName, i.Visibility, i.IsDynamic)));
         }
 
         [Fact]
