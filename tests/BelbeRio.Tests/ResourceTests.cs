@@ -156,22 +156,14 @@ namespace BelbeRio.Tests
         }
 
         [Fact]
-        public void AMissingMapListReadsAsNull()
-        {
-            using (new ConfigFolder(withShippedMapList: false))
-            {
-                Assert.Null(PlatformMapConfig.ReadConfig());
-            }
-        }
-
-        [Fact]
-        public void AForeignMapListReadsAsNull()
+        public void AMissingOrForeignMapListReadsAsNull()
         {
             using (ConfigFolder folder = new ConfigFolder(withShippedMapList: false))
             {
+                Assert.Null(PlatformMapConfig.ReadConfig());
+
                 // Plain JSON of the right shape, but not encrypted as SaveConfig writes it.
                 File.WriteAllText(folder.MapList, "{\"Version\":\"1.0.0\",\"PlatformMapTypeDictionary\":{},\"PlatformMapInfoList\":[]}");
-
                 Assert.Null(PlatformMapConfig.ReadConfig());
             }
         }
