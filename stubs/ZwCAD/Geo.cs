@@ -364,9 +364,14 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         /// <summary>Nothing to rebuild here: TransformToLonLatAlt reads the current values.</summary>
         public void UpdateTransformationMatrix() { }
 
-        /// <summary>Adds the object to the database of its block (BlockId).</summary>
+        /// <summary>
+        /// Adds the object to the database of its block (BlockId), in place of the geolocation the
+        /// drawing had: a drawing has one.
+        /// </summary>
         public ObjectId postToDb()
         {
+            ObjectId old = GetGeoLocationObjId(BlockId.Database);
+            if (!old.IsNull) ((GeoLocationData)old.GetObject(OpenMode.ForWrite)).eraseFromDb();
             BlockId.Database.Add(this);
             return Id;
         }
