@@ -163,14 +163,11 @@ namespace BelbeRio.Tests
 
     public class MapServiceTests : IDisposable
     {
-        private readonly string _configDir;
+        private readonly ConfigFolder _configFolder = new ConfigFolder(withShippedMapList: false);
         private readonly CapabilitiesServer _server;
 
         public MapServiceTests()
         {
-            _configDir = Path.Combine(Path.GetTempPath(), "belberio-maps-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(_configDir);
-            Environment.SetEnvironmentVariable("ZWGEO_CONFIG_DIR", _configDir);
             MapLayerInfo.LayerTreeNodeList.Clear();
             // A load reports through DispatcherHelper: bound to this thread, it runs at once. Expanding
             // a service runs the same LoadChild on a worker, whose hand-over to the UI thread
@@ -189,8 +186,7 @@ namespace BelbeRio.Tests
             _server.Dispose();
             MapLayerInfo.LayerTreeNodeList.Clear();
             DispatcherHelper.Reset();
-            Environment.SetEnvironmentVariable("ZWGEO_CONFIG_DIR", null);
-            Directory.Delete(_configDir, true);
+            _configFolder.Dispose();
         }
 
         private static LayerTreeRoot SavedRoot(CustomServicesSaveData saveData)
@@ -386,7 +382,7 @@ namespace BelbeRio.Tests
             Assert.True(CustomServicesSaver.Get(mapsKey, out CustomServicesSaveData read));
             Assert.Equal(new[] { "Maps", "http://127.0.0.1/wms", "WMS", "1.3.0", "ann", "s3cret" },
                          new[] { read.Name, read.Url, read.ServicesType, read.Version, read.UserName, read.Password });
-            Assert.DoesNotContain("s3cret", File.ReadAllText(Path.Combine(_configDir, "CustomServices.txt")));
+            Assert.DoesNotContain("s3cret", File.ReadAllText(Path.Combine(_configFolder.Path, "CustomServices.txt")));
 
             PersistentKey key = mapsKey;
             Assert.True(CustomServicesSaver.Modify(ref key, new CustomServicesSaveData("Rivers", "http://127.0.0.1/wms", "WMS", "1.1.1")));

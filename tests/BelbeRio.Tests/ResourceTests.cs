@@ -12,43 +12,43 @@ using ZwSoft.ZwCAD.DatabaseServices;
 
 namespace BelbeRio.Tests
 {
-    public class ResourceTests
+    /// <summary>
+    /// Points the GIS module's config folder (ZWGEO_CONFIG_DIR) at a fresh temporary folder,
+    /// optionally holding a copy of the shipped map list, and puts everything back on Dispose.
+    /// </summary>
+    internal sealed class ConfigFolder : IDisposable
     {
-        private const string MapListFile = "PlatformMap.txt";
+        private const string Variable = "ZWGEO_CONFIG_DIR";
+        private readonly string _previous = Environment.GetEnvironmentVariable(Variable);
 
-        /// <summary>
-        /// Points the GIS module's config folder (ZWGEO_CONFIG_DIR) at a fresh temporary folder,
-        /// optionally holding a copy of the shipped map list, and puts everything back on Dispose.
-        /// </summary>
-        private sealed class ConfigFolder : IDisposable
+        public ConfigFolder(bool withShippedMapList)
         {
-            private const string Variable = "ZWGEO_CONFIG_DIR";
-            private readonly string _previous = Environment.GetEnvironmentVariable(Variable);
-
-            public ConfigFolder(bool withShippedMapList)
+            Path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "BelbeRioConfig-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path);
+            if (withShippedMapList)
             {
-                Path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "BelbeRioConfig-" + Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(Path);
-                if (withShippedMapList)
-                {
-                    File.Copy(ShippedMapList, MapList);
-                }
-                Environment.SetEnvironmentVariable(Variable, Path);
+                File.Copy(ResourceTests.ShippedMapList, MapList);
             }
-
-            public string Path { get; }
-
-            public string MapList => System.IO.Path.Combine(Path, MapListFile);
-
-            public void Dispose()
-            {
-                Environment.SetEnvironmentVariable(Variable, _previous);
-                Directory.Delete(Path, true);
-            }
+            Environment.SetEnvironmentVariable(Variable, Path);
         }
 
+        public string Path { get; }
+
+        public string MapList => System.IO.Path.Combine(Path, ResourceTests.MapListFile);
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable(Variable, _previous);
+            Directory.Delete(Path, true);
+        }
+    }
+
+    public class ResourceTests
+    {
+        internal const string MapListFile = "PlatformMap.txt";
+
         /// <summary>The map list the build copies beside the plug-in, so into the test's output folder.</summary>
-        private static string ShippedMapList
+        internal static string ShippedMapList
         {
             get
             {
