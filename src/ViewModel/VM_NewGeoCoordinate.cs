@@ -299,6 +299,7 @@ namespace BelbeRio.ViewModel
 
 
             //和坐标相关的参数直接修改BaseCS
+            GeoCs.Id = Name;
             GeoCs.Unit = u.Value;
             GeoCs.UnitScale = RadianPerUnit;
             GeoCs.Primem = Primem;

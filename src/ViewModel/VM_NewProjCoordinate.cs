@@ -236,6 +236,7 @@ namespace BelbeRio.ViewModel
             var u = CoordinateSystemUtility.g_Dic_CSUnit.FirstOrDefault(item => (item.Key == AngelUnit));
 
             //和坐标相关的参数直接修改BaseCS
+            ProjectionCS.Id = Name;
             ProjectionCS.Unit = u.Value;
             ProjectionCS.UnitScale = RadianPerUnit;
             ProjectionCS.Primem = Primem;

@@ -1,6 +1,6 @@
 // Stands in for the CAD host's .NET API: coordinate systems and the drawing's geolocation
-// (ZwSoft.ZwCAD.DatabaseServices). A small catalogue of real systems; conversion between EPSG 4326
-// and EPSG 3857 (spherical Web Mercator).
+// (ZwSoft.ZwCAD.DatabaseServices). A small catalogue of real systems; conversion between geographic
+// systems and Mercator_Auxiliary_Sphere (spherical Web Mercator) ones.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -75,7 +75,8 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         private double _geoUnitScale = 0.0174532925199433;
         private List<GeoProjectionParameter> _parameters = new List<GeoProjectionParameter>();
 
-        public string Id { get; private set; }
+        /// <summary>The system's name; the WKT's root name, and the name AddToCustomCoordinate saves it under.</summary>
+        public string Id { get; set; }
         public string Name { get; private set; }
         public string Code { get; private set; } = "";
         public string AuthName { get; private set; } = "";
@@ -148,14 +149,16 @@ namespace ZwSoft.ZwCAD.DatabaseServices
             get
             {
                 var inv = CultureInfo.InvariantCulture;
+                // A Unit set apart from StringUnit is written by its own name.
+                string unit = Unit == GeoCSUnit.Unknow || Unit == UnitOf(StringUnit) ? StringUnit : Unit.ToString();
                 string geo = string.Format(inv, "GEOGCS[\"{0}\",DATUM[\"{1}\",SPHEROID[\"{2}\",{3},{4}]],PRIMEM[\"{5}\",{6}],UNIT[\"{7}\",{8}]]",
-                    GeoCSName, Datum.name, Ellipsoid.name, Ellipsoid.equatorialRadius, Ellipsoid.flatteningRatio, Primem, PositiveLongitude,
-                    Type == GeoCSType.Projected ? _geoUnitName : StringUnit, Type == GeoCSType.Projected ? _geoUnitScale : UnitScale);
+                    Type == GeoCSType.Projected ? GeoCSName : Id, Datum.name, Ellipsoid.name, Ellipsoid.equatorialRadius, Ellipsoid.flatteningRatio,
+                    Primem, PositiveLongitude, Type == GeoCSType.Projected ? _geoUnitName : unit, Type == GeoCSType.Projected ? _geoUnitScale : UnitScale);
                 if (Type != GeoCSType.Projected) return geo;
                 var sb = new StringBuilder();
                 sb.AppendFormat(inv, "PROJCS[\"{0}\",{1},PROJECTION[\"{2}\"],", Id, geo, ProjectionCode);
                 foreach (var p in _parameters) sb.AppendFormat(inv, "PARAMETER[\"{0}\",{1}],", p.Name, p.Value);
-                sb.AppendFormat(inv, "UNIT[\"{0}\",{1}]]", StringUnit, UnitScale);
+                sb.AppendFormat(inv, "UNIT[\"{0}\",{1}]]", unit, UnitScale);
                 return sb.ToString();
             }
         }
@@ -168,13 +171,13 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         }
 
         /// <summary>
-        /// Appends {Name, Content} (Content the WKT) to CustomCoordinateSystem.json in the GIS
+        /// Appends {Name, Content} (Name the Id, Content the WKT) to CustomCoordinateSystem.json in the GIS
         /// module's config folder: ZWGEO_CONFIG_DIR when set, else this assembly's folder.
         /// </summary>
         public void AddToCustomCoordinate()
         {
             List<CustomEntry> entries = ReadCustomEntries(out string path);
-            entries.Add(new CustomEntry { Name = Name, Content = WKT });
+            entries.Add(new CustomEntry { Name = Id, Content = WKT });
             using (var stream = File.Create(path))
             {
                 new DataContractJsonSerializer(typeof(List<CustomEntry>)).WriteObject(stream, entries);
@@ -222,8 +225,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
             WktNode unit = root.Child("UNIT");
             cs.StringUnit = unit?.Text(0) ?? cs._geoUnitName;
             cs.UnitScale = unit != null ? unit.Number(1) : cs._geoUnitScale;
-            cs.Unit = Enum.TryParse(cs.StringUnit, true, out GeoCSUnit u) ? u
-                : Enum.TryParse("I" + cs.StringUnit, true, out u) ? u : GeoCSUnit.Unknow;
+            cs.Unit = UnitOf(cs.StringUnit);
             if (cs.Type == GeoCSType.Projected)
             {
                 cs.ProjectionCode = root.Child("PROJECTION")?.Text(0) ?? "";
@@ -231,6 +233,9 @@ namespace ZwSoft.ZwCAD.DatabaseServices
             }
             return cs;
         }
+
+        private static GeoCSUnit UnitOf(string name) =>
+            Enum.TryParse(name, true, out GeoCSUnit u) ? u : Enum.TryParse("I" + name, true, out u) ? u : GeoCSUnit.Unknow;
 
         /// <summary>One WKT element: KEYWORD[value, ...], each value quoted text, a number or an element.</summary>
         private class WktNode
@@ -304,37 +309,39 @@ namespace ZwSoft.ZwCAD.DatabaseServices
             GeoCoordinateSystem.Catalogue().GroupBy(c => c.CatMajor).Select(g => new GeoCoordinateSystemCategory(g.ToList())).ToArray();
     }
 
-    /// <summary>Converts points between EPSG 4326 (longitude, latitude) and EPSG 3857 (spherical Web Mercator).</summary>
+    /// <summary>
+    /// Converts points between geographic systems (longitude, latitude as they stand) and systems
+    /// projected by Mercator_Auxiliary_Sphere (spherical Web Mercator).
+    /// </summary>
     public class GeoCoordinateSystemTransformer
     {
         private const double R = 6378137.0;
-        private readonly string _from, _to;
-        private GeoCoordinateSystemTransformer(string from, string to) { _from = from; _to = to; }
+        private readonly GeoCoordinateSystem _from, _to;
+        private GeoCoordinateSystemTransformer(GeoCoordinateSystem from, GeoCoordinateSystem to) { _from = from; _to = to; }
 
-        /// <summary>A transformer between two systems named by Id or code; null unless both are 4326 or 3857.</summary>
+        /// <summary>A transformer between two systems named by Id or code; null unless both can be converted.</summary>
         public static GeoCoordinateSystemTransformer Create(string sourceCoordinateSystemId, string targetCoordinateSystemId)
         {
-            string from = GeoCoordinateSystem.Create(sourceCoordinateSystemId)?.Code;
-            string to = GeoCoordinateSystem.Create(targetCoordinateSystemId)?.Code;
-            bool known(string code) => code == "4326" || code == "3857";
-            return known(from) && known(to) ? new GeoCoordinateSystemTransformer(from, to) : null;
+            GeoCoordinateSystem from = GeoCoordinateSystem.Create(sourceCoordinateSystemId);
+            GeoCoordinateSystem to = GeoCoordinateSystem.Create(targetCoordinateSystemId);
+            return Known(from) && Known(to) ? new GeoCoordinateSystemTransformer(from, to) : null;
         }
+
+        private static bool Known(GeoCoordinateSystem cs) =>
+            cs != null && (cs.Type != GeoCSType.Projected || cs.ProjectionCode == "Mercator_Auxiliary_Sphere");
 
         public Point3d transformPoint(Point3d point) => Transform(point, _from, _to);
 
-        internal static Point3d Transform(Point3d p, string from, string to)
+        internal static Point3d Transform(Point3d p, GeoCoordinateSystem from, GeoCoordinateSystem to)
         {
-            if (from == to) return p;
-            if (from == "4326" && to == "3857")
+            if (!Known(from) || !Known(to)) throw new Runtime.Exception("No transformation from " + from?.Id + " to " + to?.Id);
+            if (from.Type == to.Type) return p;
+            if (to.Type == GeoCSType.Projected)
             {
                 if (Math.Abs(p.Y) >= 90) throw new Runtime.Exception("Latitude out of range");
                 return new Point3d(R * p.X * Math.PI / 180, R * Math.Log(Math.Tan(Math.PI / 4 + p.Y * Math.PI / 360)), p.Z);
             }
-            if (from == "3857" && to == "4326")
-            {
-                return new Point3d(p.X / R * 180 / Math.PI, (2 * Math.Atan(Math.Exp(p.Y / R)) - Math.PI / 2) * 180 / Math.PI, p.Z);
-            }
-            throw new Runtime.Exception("No transformation from " + from + " to " + to);
+            return new Point3d(p.X / R * 180 / Math.PI, (2 * Math.Atan(Math.Exp(p.Y / R)) - Math.PI / 2) * 180 / Math.PI, p.Z);
         }
     }
 
@@ -389,8 +396,8 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         public Point3d TransformToLonLatAlt(Point3d point)
         {
             Point3d cs = ReferencePoint + (point - DesignPoint);
-            string code = ZwSoft.ZwCAD.DatabaseServices.GeoCoordinateSystem.Create(CoordinateSystem)?.Code;
-            return GeoCoordinateSystemTransformer.Transform(cs, code, "4326");
+            return GeoCoordinateSystemTransformer.Transform(cs, ZwSoft.ZwCAD.DatabaseServices.GeoCoordinateSystem.Create(CoordinateSystem),
+                ZwSoft.ZwCAD.DatabaseServices.GeoCoordinateSystem.Create("4326"));
         }
     }
 }
