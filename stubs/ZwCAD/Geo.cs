@@ -357,6 +357,8 @@ namespace ZwSoft.ZwCAD.DatabaseServices
             100, 1e9, 1.495978707e11, 9.4607304725808e15, 3.0856775814913673e16,
         };
 
+        private static readonly GeoCoordinateSystem LonLat = ZwSoft.ZwCAD.DatabaseServices.GeoCoordinateSystem.Create("4326");
+
         public string CoordinateSystem { get; set; }
         public ObjectId BlockId { get; set; }
         public Point3d DesignPoint { get; set; }
@@ -396,8 +398,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         public Point3d TransformToLonLatAlt(Point3d point)
         {
             Point3d cs = ReferencePoint + (point - DesignPoint);
-            return GeoCoordinateSystemTransformer.Transform(cs, ZwSoft.ZwCAD.DatabaseServices.GeoCoordinateSystem.Create(CoordinateSystem),
-                ZwSoft.ZwCAD.DatabaseServices.GeoCoordinateSystem.Create("4326"));
+            return GeoCoordinateSystemTransformer.Transform(cs, ZwSoft.ZwCAD.DatabaseServices.GeoCoordinateSystem.Create(CoordinateSystem), LonLat);
         }
     }
 }
