@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 namespace BelbeRio.Model
@@ -63,8 +64,8 @@ namespace BelbeRio.Model
                 if (tmp.Length == 3)
                 {
                     SpheroId       = tmp[0];
-                    LongHalfAxis   = double.Parse(tmp[1]);
-                    Oblateness     = double.Parse(tmp[2]);
+                    LongHalfAxis   = double.Parse(tmp[1], CultureInfo.InvariantCulture);
+                    Oblateness     = double.Parse(tmp[2], CultureInfo.InvariantCulture);
                     // Semi-minor axis from inverse flattening: 6378137 * (1 - 1/298.257223563) ≈
                     // 6356752.314.
                     ShortHalfAxis  = LongHalfAxis * (1.0 - (1.0 / Oblateness));
@@ -81,7 +82,7 @@ namespace BelbeRio.Model
                 if (tmp.Length == 2)
                 {
                     this.Primem            = tmp[0];
-                    this.PositiveLongitude = double.Parse(tmp[1]);
+                    this.PositiveLongitude = double.Parse(tmp[1], CultureInfo.InvariantCulture);
                 }
             }
         }

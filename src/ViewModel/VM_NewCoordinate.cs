@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
@@ -92,7 +93,7 @@ namespace BelbeRio.ViewModel
                     // Strips the UNIT["name", prefix and brackets to leave the factor, e.g.
                     // UNIT["Degree",0.0174532925199433] gives 0.0174532925199433. A failed parse
                     // leaves 0.
-                    double.TryParse(selectItem.wkt.Replace("UNIT[\"" + value + "\",", "").Replace("]", ""), out value2);
+                    double.TryParse(selectItem.wkt.Replace("UNIT[\"" + value + "\",", "").Replace("]", ""), NumberStyles.Float, CultureInfo.InvariantCulture, out value2);
                     RadianPerUnit = value2;
                 }
             }
@@ -123,7 +124,7 @@ namespace BelbeRio.ViewModel
                     double value2;
                     // The same stripping applied to PRIMEM["name",x] leaves x as the longitude of
                     // the prime meridian.
-                    double.TryParse(selectItem.wkt.Replace("PRIMEM[\"" + value + "\",", "").Replace("]", ""), out value2);
+                    double.TryParse(selectItem.wkt.Replace("PRIMEM[\"" + value + "\",", "").Replace("]", ""), NumberStyles.Float, CultureInfo.InvariantCulture, out value2);
                     PositiveLongitude = value2;
                 }
             }
@@ -154,9 +155,9 @@ namespace BelbeRio.ViewModel
                     if (datumAttribute.Length < 3) return;
                     SpheroId = datumAttribute[0].Replace("SPHEROID[\"", "").Replace("\"", "");
                     double value2;
-                    double.TryParse(datumAttribute[1], out value2);
+                    double.TryParse(datumAttribute[1], NumberStyles.Float, CultureInfo.InvariantCulture, out value2);
                     LongHalfAxis = value2;
-                    double.TryParse(datumAttribute[2], out value2);
+                    double.TryParse(datumAttribute[2], NumberStyles.Float, CultureInfo.InvariantCulture, out value2);
                     Oblateness = value2;
                     // An inverse flattening of about 0 marks a sphere, so the minor axis equals
                     // the major axis. The check also keeps the code from dividing by 0.
@@ -219,7 +220,7 @@ namespace BelbeRio.ViewModel
                 if (selectItem != null)
                 {
                     double value2;
-                    double.TryParse(selectItem.wkt.Replace("UNIT[\"" + value + "\",", "").Replace("]", ""), out value2);
+                    double.TryParse(selectItem.wkt.Replace("UNIT[\"" + value + "\",", "").Replace("]", ""), NumberStyles.Float, CultureInfo.InvariantCulture, out value2);
                     MeterPerUnit = value2;
                 }
                 RaisePropertyChanged("LinerUnit");
@@ -268,8 +269,8 @@ namespace BelbeRio.ViewModel
             Close();
         }
         /// <summary>
-        /// Values are placed with string.Format, so the decimal separator follows the current
-        /// culture.
+        /// Values are placed with string.Format in the invariant culture, so numbers always use a
+        /// dot as the decimal separator.
         /// </summary>
         public string GeoCSTemplate = "GEOGCS[\"{0}\",DATUM[\"{1}\",SPHEROID[\"{2}\",{3},{4}]],PRIMEM[\"{5}\",{6}],UNIT[\"{7}\",{8}]]";
         public string ProjCSTemplate = "PROJCS[\"{0}\",{1},PROJECTION[\"{2}\"],{3}UNIT[\"{4}\",{5}]]";
@@ -319,7 +320,7 @@ namespace BelbeRio.ViewModel
         }
         public string GetCurrentCSWKT()
         {
-            string geoCSResult = string.Format(GeoCSTemplate, Name, Datum, SpheroId, LongHalfAxis, Oblateness, Primem, PositiveLongitude, AngelUnit, RadianPerUnit);
+            string geoCSResult = string.Format(CultureInfo.InvariantCulture, GeoCSTemplate, Name, Datum, SpheroId, LongHalfAxis, Oblateness, Primem, PositiveLongitude, AngelUnit, RadianPerUnit);
             if (!IsProjection)
             {
                 return geoCSResult;
@@ -331,10 +332,10 @@ namespace BelbeRio.ViewModel
                 {
                     // Every parameter is followed by a comma, which joins straight onto the UNIT
                     // clause in ProjCSTemplate. With no parameters, {3} is empty.
-                    paramJoinResult += string.Format(ParamTemplate, item.ParaName, item.ParaValue) + ",";
+                    paramJoinResult += string.Format(CultureInfo.InvariantCulture, ParamTemplate, item.ParaName, item.ParaValue) + ",";
                 }
                 // geoCSResult is nested inside the projected CS, so both share Name.
-                return string.Format(ProjCSTemplate, Name, geoCSResult, Projection, paramJoinResult, LinerUnit, MeterPerUnit);
+                return string.Format(CultureInfo.InvariantCulture, ProjCSTemplate, Name, geoCSResult, Projection, paramJoinResult, LinerUnit, MeterPerUnit);
             }
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Collections.ObjectModel;
 using BelbeRio.Utility;
@@ -75,7 +76,7 @@ namespace BelbeRio.ViewModel
                     // Strips the UNIT["name", prefix and closing brackets to leave the scale
                     // number; if parsing fails TryParse yields 0, which then becomes
                     // RadianPerUnit.
-                    double.TryParse(angelUnit.wkt.Replace("UNIT[\"" + value + "\",", "").Replace("]", ""), out RadianPerUnit);
+                    double.TryParse(angelUnit.wkt.Replace("UNIT[\"" + value + "\",", "").Replace("]", ""), NumberStyles.Float, CultureInfo.InvariantCulture, out RadianPerUnit);
                     this.RadianPerUnit = RadianPerUnit;
                 }
             }
@@ -105,7 +106,7 @@ namespace BelbeRio.ViewModel
                 if (null != primem)
                 {
                     double radian;
-                    double.TryParse(primem.wkt.Replace("PRIMEM[\"" + value + "\",", "").Replace("]", ""), out radian);
+                    double.TryParse(primem.wkt.Replace("PRIMEM[\"" + value + "\",", "").Replace("]", ""), NumberStyles.Float, CultureInfo.InvariantCulture, out radian);
                     // Casting to int truncates toward zero, so 2.5125 gives 2 degrees, 30 minutes,
                     // 45 seconds; negative values give negative parts.
                     this.Degree = (int)radian;
@@ -144,9 +145,9 @@ namespace BelbeRio.ViewModel
                     if (datalist.Length < 3) return;
                     this.SpheroId = datalist[0].Replace("SPHEROID[\"", "").Replace("\"", "");
                     double halfaxis;
-                    double.TryParse(datalist[1], out halfaxis);
+                    double.TryParse(datalist[1], NumberStyles.Float, CultureInfo.InvariantCulture, out halfaxis);
                     this.LongHalfAxis = halfaxis;
-                    double.TryParse(datalist[2], out halfaxis);
+                    double.TryParse(datalist[2], NumberStyles.Float, CultureInfo.InvariantCulture, out halfaxis);
                     this.Oblateness = halfaxis;
                     // An inverse flattening near zero is treated as a sphere, which also avoids
                     // dividing by zero below.

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 using System.Collections.ObjectModel;
@@ -69,8 +70,6 @@ namespace BelbeRio.ViewModel
                     Oblateness = geoCS.Ellipsoid.flatteningRatio;
                 }
 
-                // Only GeoCSName raises change notification; the copied fields do not, so bound
-                // controls show them only when they next read them.
                 RaisePropertyChanged("GeoCSName");
             }
         }
@@ -90,6 +89,7 @@ namespace BelbeRio.ViewModel
             set
             {
                 _radianPerUnit = value;
+                RaisePropertyChanged("RadianPerUnit");
             }
         }
 
@@ -99,6 +99,7 @@ namespace BelbeRio.ViewModel
             set
             {
                 _primem = value;
+                RaisePropertyChanged("Primem");
             }
         }
 
@@ -108,6 +109,7 @@ namespace BelbeRio.ViewModel
             set
             {
                 _positiveLongitude = value;
+                RaisePropertyChanged("PositiveLongitude");
             }
         }
 
@@ -117,6 +119,7 @@ namespace BelbeRio.ViewModel
             set
             {
                 _datum = value;
+                RaisePropertyChanged("Datum");
             }
         }
 
@@ -126,6 +129,7 @@ namespace BelbeRio.ViewModel
             set
             {
                 _spheroId = value;
+                RaisePropertyChanged("SpheroId");
             }
         }
 
@@ -135,6 +139,7 @@ namespace BelbeRio.ViewModel
             set
             {
                 _longHalfAxis = value;
+                RaisePropertyChanged("LongHalfAxis");
             }
         }
 
@@ -144,6 +149,7 @@ namespace BelbeRio.ViewModel
             set
             {
                 _shortHalfAxis = value;
+                RaisePropertyChanged("ShortHalfAxis");
             }
         }
 
@@ -153,6 +159,7 @@ namespace BelbeRio.ViewModel
             set
             {
                 _oblateness = value;
+                RaisePropertyChanged("Oblateness");
             }
         }
 
@@ -169,7 +176,7 @@ namespace BelbeRio.ViewModel
                     double meterPerUnit;
                     // Same parsing as the angular unit: UNIT["name", and brackets are stripped to
                     // leave meters per unit, and a failed parse yields 0.
-                    double.TryParse(linerUnit.wkt.Replace("UNIT[\"" + value + "\",", "").Replace("]", ""), out meterPerUnit);
+                    double.TryParse(linerUnit.wkt.Replace("UNIT[\"" + value + "\",", "").Replace("]", ""), NumberStyles.Float, CultureInfo.InvariantCulture, out meterPerUnit);
                     this.MeterPerUnit = meterPerUnit;
                 }
                 RaisePropertyChanged("LinerUnit");

@@ -274,7 +274,7 @@ namespace BelbeRio.ViewModel
             {
 
                 Database acckDb = ApplicationService.DocumentManager.MdiActiveDocument.Database;
-                DocumentLock documentLock = ApplicationService.DocumentManager.MdiActiveDocument.LockDocument();
+                using (DocumentLock documentLock = ApplicationService.DocumentManager.MdiActiveDocument.LockDocument())
                 using (Transaction acckTrans = acckDb.TransactionManager.StartTransaction())
                 {
                     // The unit is matched by display name, so CurrentUnitsName must equal a
@@ -296,16 +296,14 @@ namespace BelbeRio.ViewModel
                         GeoLocationData acckGeoData = (GeoLocationData)acckTrans.GetObject(geoDataObjId, OpenMode.ForRead);
                         // When the drawing already holds geo data for this same system, only the
                         // coordinate type is set and the dialog closes without creating a new
-                        // object or updating the map. The object was opened for read here.
+                        // object or updating the map. The object is opened for write only here.
                         if (acckGeoData != null && acckGeoData.CoordinateSystem == CurrentCSInfo.Id)
                         {
+                            acckGeoData.UpgradeOpen();
                             acckGeoData.CoordType = CoordinateType.Projected;
                             window.DialogResult = true;
                             acckTrans.Commit();
                             Close();
-                            // The document lock is released on this early-return path too, because
-                            // the later Dispose call is skipped by the return.
-                            documentLock.Dispose();
                             return;
                         }
                     }
@@ -347,7 +345,6 @@ namespace BelbeRio.ViewModel
                     // The map refresh runs only after the commit, so it sees the new geo data.
                     ZwGeoManaged.ZwGeoCRSManaged.UpdateCRSandMap(true);
                 }
-                documentLock.Dispose();
             }
             // With no system chosen the dialog result is false. In selection mode (IsSelectCS) the
             // drawing is never written; the caller reads CurrentCSInfo instead.

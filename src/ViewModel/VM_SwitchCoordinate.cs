@@ -380,7 +380,7 @@ namespace BelbeRio.ViewModel
         }
         /// <summary>
         /// The log is built on the UI thread from the per-type counts gathered during the run, and
-        /// the button is enabled again whatever the result.
+        /// the button is enabled again whatever the result. A conversion that threw shows its error.
         /// </summary>
         private void worker_WorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
@@ -389,6 +389,11 @@ namespace BelbeRio.ViewModel
                 ConvertLog += string.Format(BelbeRioRes.IDS_GEO_SWITCH_CS_LOG_FORMAT, item.Value.TotalCount, item.Value.Name, item.Value.LockCount, item.Value.SuccessCount, item.Value.FailureCount);
             }
             ConvertingBtnEnable = true;
+            if (e.Error != null)
+            {
+                MessageBox.Show(e.Error.Message);
+                return;
+            }
             switch ((SwitchStatus)e.Result)
             {
                 case SwitchStatus.kSuccess:
@@ -455,11 +460,16 @@ namespace BelbeRio.ViewModel
             int successCount = 0;
             int index = 0;
             Database db = ZwSoft.ZwCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Database;
-            using (var doc = ZwSoft.ZwCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.LockDocument())
+            // The copy has to exist on disk before it is read back. The active drawing belongs to
+            // the UI thread, so it is locked and saved there; this thread works on the copy only.
+            UI.Dispatcher.Invoke(new Action(() =>
             {
-                // The copy has to exist on disk before it is read back. The document lock is held
-                // for the whole conversion because this thread is not the UI thread.
-                db.SaveAs(OutputPath, DwgVersion.AC1027);
+                using (ZwSoft.ZwCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.LockDocument())
+                {
+                    db.SaveAs(OutputPath, DwgVersion.AC1027);
+                }
+            }));
+            {
                 //读取新建的图纸
                 using (var nDb = new Database(true, true))//打开另存为后的新Database
                 {
@@ -1212,10 +1222,10 @@ namespace BelbeRio.ViewModel
                     //处理放缩
                     Matrix3d scaleMat = Matrix3d.Scaling(newScale, basPt);
                     //处理旋转
-                    var ang = vec0.GetAngleTo(vecNew);
-                    // GetAngleTo gives an unsigned angle, so the direction of rotation comes from
-                    // the fixed negative sign, not from the geometry.
-                    Matrix3d rotaMat = Matrix3d.Rotation(-ang, Vector3d.ZAxis, basPt);
+                    // The angle is measured counter-clockwise about Z, so it carries the direction
+                    // in which the diagonal turned.
+                    var ang = vec0.GetAngleTo(vecNew, Vector3d.ZAxis);
+                    Matrix3d rotaMat = Matrix3d.Rotation(ang, Vector3d.ZAxis, basPt);
                     ent.UpgradeOpen();
                     ent.TransformBy(scaleMat);
                     ent.TransformBy(rotaMat);

@@ -66,6 +66,14 @@ namespace ZwSoft.ZwCAD.Geometry
             double c = (X * v.X + Y * v.Y + Z * v.Z) / d;
             return Math.Acos(Math.Max(-1, Math.Min(1, c)));
         }
+
+        /// <summary>Angle from this vector to v, 0 to 2π, counter-clockwise about referenceVector.</summary>
+        public double GetAngleTo(Vector3d v, Vector3d referenceVector)
+        {
+            double a = GetAngleTo(v);
+            double turn = (Y * v.Z - Z * v.Y) * referenceVector.X + (Z * v.X - X * v.Z) * referenceVector.Y + (X * v.Y - Y * v.X) * referenceVector.Z;
+            return turn < 0 ? 2 * Math.PI - a : a;
+        }
     }
 
     /// <summary>A plane; the default one is the XY plane through the origin.</summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using BelbeRio.Model;
 using BelbeRio.Utility;
 using BelbeRio.ViewModel.GeoLocationWindow;
@@ -112,6 +113,19 @@ namespace BelbeRio.Tests
             Assert.Equal(6356752.314, model.ShortHalfAxis, 3);
             Assert.Equal("Greenwich", model.Primem);
             Assert.Equal(10.5, model.PositiveLongitude);
+
+            // The WKT's numbers keep their dot where the machine's culture writes a decimal comma.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                GeoCSModel german = new GeoCSModel("GEOGCS[\"GCS_Test\",DATUM[\"D_Test\",SPHEROID[\"Test_Spheroid\",6378137.0,298.257223563]],PRIMEM[\"Greenwich\",10.5]]");
+                Assert.Equal(new[] { 6378137.0, 298.257223563, 10.5 }, new[] { german.LongHalfAxis, german.Oblateness, german.PositiveLongitude });
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
 
             GeoCSModel spaced = new GeoCSModel("GEOGCS[\"GCS WGS 1984\",DATUM[\"D WGS\",SPHEROID[\"WGS 84\",6378137.0,298.257223563]]]");
             Assert.Null(spaced.Name);

@@ -36,14 +36,13 @@ namespace BelbeRio.Utility.Converters
             // For a flags combination or an undefined value, the ToString name has no field, so
             // testField is null and the next line throws.
             FieldInfo testField = enumObj.GetType().GetField(enumObj.ToString());//获取FieldInfo对象
-            object[] attributes = testField.GetCustomAttributes(false);
+            object[] attributes = testField.GetCustomAttributes(typeof(DescriptionAttribute), false);
             //返回所有的Attribute，有可能会有多个。
             if (attributes.Length == 0)　　//不存在的情况下
             {
                 return enumObj.ToString();
             }
-            // Only the first attribute is checked; if it is not a DescriptionAttribute, attribute
-            // is null and reading Description throws.
+            // Only DescriptionAttribute is asked for, so the first one found is taken.
             DescriptionAttribute attribute = attributes[0] as DescriptionAttribute;
             return attribute.Description;//如果存在，返回
         }

@@ -17,6 +17,7 @@ namespace BelbeRio.View.Windows
             // Only messages sent with the "ScrollTable" token reach here, and the payload is the
             // row to show.
             Messenger.Default.Register<object>(this, "ScrollTable", scrollToItem);
+            Closed += (sender, e) => Messenger.Default.Unregister(this);
         }
 
         /// <summary>
