@@ -35,7 +35,7 @@ namespace BelbeRio.Utility
                 // The CAD main window is set as the native owner through the interop helper,
                 // because WPF's Owner property accepts only a WPF Window.
                 wih.Owner = ZwSoft.ZwCAD.ApplicationServices.Application.GetMainOwner();
-                win.ShowDialog();
+                win.Show();
             }
         }
         public bool? ShowModalWindow()

@@ -35,6 +35,14 @@ namespace BelbeRio.Utility
             Database db = editor.Document.Database;
             using (Transaction trans = db.TransactionManager.StartTransaction())
             {
+                // The view's center and size are in display coordinates: eye coordinates about its
+                // target, looking down its view direction and turned by its twist.
+                Matrix3d worldToDisplay;
+                using (ViewTableRecord current = editor.GetCurrentView())
+                {
+                    worldToDisplay = (Matrix3d.Rotation(-current.ViewTwist, current.ViewDirection, current.Target) *
+                        Matrix3d.Displacement(current.Target - Point3d.Origin) * Matrix3d.PlaneToWorld(current.ViewDirection)).Inverse();
+                }
                 Extents3d extents = new Extents3d();
                 bool hasExtents = false;
                 foreach (ObjectId objectId in objectIdList)
@@ -43,9 +51,9 @@ namespace BelbeRio.Utility
                     if (entity != null)
                     {
                         Extents3d geometricExtents = entity.GeometricExtents;
-                        // Moves the WCS extents into the current UCS, so the view box lines up
+                        // Moves the WCS extents into display coordinates, so the view box lines up
                         // with what the user sees.
-                        geometricExtents.TransformBy(editor.CurrentUserCoordinateSystem.Inverse());
+                        geometricExtents.TransformBy(worldToDisplay);
                         if (hasExtents)
                         {
                             extents.AddExtents(geometricExtents);
@@ -58,7 +66,11 @@ namespace BelbeRio.Utility
                     }
                 }
 
-                // If no entity was found, these are the default extents of a new Extents3d.
+                // With no entity there is nothing to zoom to, and the view stays as it is.
+                if (!hasExtents)
+                {
+                    return;
+                }
                 Point3d min = extents.MinPoint;
                 Point3d max = extents.MaxPoint;
                 using (ViewTableRecord view = editor.GetCurrentView())

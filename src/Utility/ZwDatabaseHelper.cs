@@ -137,25 +137,24 @@ namespace BelbeRio.Utility
                             for (int i = 0; i < iMax; i++)
                             {
                                 TypedValue curValue = val[i];
-                                if (300 == curValue.TypeCode && "FID" == (string)curValue.Value)
+                                // Each step looks ahead within the record and consumes only
+                                // what it reads, so a missing part leaves the next "FID" marker
+                                // for the next loop pass.
+                                if (300 == curValue.TypeCode && "FID" == (string)curValue.Value && iMax > i + 1)
                                 {
-                                    // The index moves forward with no bounds check, so a record
-                                    // that ends right after "FID" or after the FID value throws
-                                    // IndexOutOfRange.
                                     i++;
                                     curValue = val[i];
                                     if (160 == curValue.TypeCode)
                                     {
                                         Int64 cFID = (long)curValue.Value;
                                         List<Handle> cHandleList = new List<Handle>();
-                                        i++;
-                                        curValue = val[i];
-                                        if (300 == curValue.TypeCode && "ENTHANDLE" == (string)curValue.Value)
+                                        if (iMax > i + 1 && 300 == val[i + 1].TypeCode && "ENTHANDLE" == (string)val[i + 1].Value)
                                         {
                                             i++;
-                                            curValue = val[i];
-                                            if (300 == curValue.TypeCode && "FID" != (string)curValue.Value)
+                                            if (iMax > i + 1 && 300 == val[i + 1].TypeCode && "FID" != (string)val[i + 1].Value)
                                             {
+                                                i++;
+                                                curValue = val[i];
                                                 // Handles are stored as hex text, so "1A3" parses to
                                                 // 419.
                                                 Handle cFistHanlde = new Handle(long.Parse((string)curValue.Value, System.Globalization.NumberStyles.AllowHexSpecifier));
@@ -210,24 +209,25 @@ namespace BelbeRio.Utility
             {
                 BlockTableRecord pModelSpace = pTrans.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(db), OpenMode.ForRead) as BlockTableRecord;
                 SortedDictionary<long, List<ObjectId>> tempFidToObejectMap = new SortedDictionary<long, List<ObjectId>>();
-                // One enumerator is shared by every FID and never reset, so the scan depends on
-                // FIDs and entities coming in the same order.
-                var idsEnumerator = pModelSpace.GetEnumerator();
+                // The layer's entities in model-space order; each FID scans them from the start, so
+                // FIDs need not come in drawing order and a range holds only the layer's entities.
+                List<ObjectId> layerIds = new List<ObjectId>();
+                foreach (ObjectId cId in pModelSpace)
+                {
+                    if ((pTrans.GetObject(cId, OpenMode.ForRead) as Entity)?.Layer == layerName)
+                    {
+                        layerIds.Add(cId);
+                    }
+                }
                 foreach (KeyValuePair<long, List<Handle>> kv in fidHandleMap)
                 {
                     List<Handle> cHandleList = kv.Value;
                     Handle curHandle = cHandleList[0];
                     List<ObjectId> cObjectIdList = new List<ObjectId>();
+                    var idsEnumerator = layerIds.GetEnumerator();
                     while (idsEnumerator.MoveNext())
                     {
                         ObjectId cId = (ObjectId)idsEnumerator.Current;
-                        Entity ent = pTrans.GetObject(cId, OpenMode.ForRead) as Entity;
-                        // The cast can yield null for a non-Entity, and reading Layer on null
-                        // throws.
-                        if (ent.Layer != layerName)
-                        {
-                            continue;
-                        }
                         if (cId.Handle == curHandle)
                         {
                             cObjectIdList.Add(cId);
@@ -260,11 +260,8 @@ namespace BelbeRio.Utility
                             {
                                 tempFidToObejectMap.Add(kv.Key, cObjectIdList);
                             }
-
+                            break;
                         }
-                        // The inner loop stops after the first entity on the layer, whether or not
-                        // it matched, so each FID looks at one candidate only.
-                        break;
                     }
                 }
                 FidToObjectIdMap = tempFidToObejectMap;

@@ -398,15 +398,17 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         public bool IsEqualTo(Extents3d other) => MinPoint == other.MinPoint && MaxPoint == other.MaxPoint;
     }
 
-    /// <summary>A view: its centre (in display coordinates), width, height and direction.</summary>
+    /// <summary>A view: its centre (in display coordinates), width, height, direction, target and twist.</summary>
     public class ViewTableRecord : SymbolTableRecord
     {
         public Point2d CenterPoint { get; set; }
         public double Width { get; set; } = 1;
         public double Height { get; set; } = 1;
         public Vector3d ViewDirection { get; set; } = new Vector3d(0, 0, 1);
+        public Point3d Target { get; set; }
+        public double ViewTwist { get; set; }
 
         internal ViewTableRecord Copy() =>
-            new ViewTableRecord { CenterPoint = CenterPoint, Width = Width, Height = Height, ViewDirection = ViewDirection };
+            new ViewTableRecord { CenterPoint = CenterPoint, Width = Width, Height = Height, ViewDirection = ViewDirection, Target = Target, ViewTwist = ViewTwist };
     }
 }

@@ -29,6 +29,7 @@ namespace ZwSoft.ZwCAD.Geometry
     public struct Point3d
     {
         public Point3d(double x, double y, double z) { X = x; Y = y; Z = z; }
+        public static Point3d Origin => new Point3d(0, 0, 0);
         public double X { get; }
         public double Y { get; }
         public double Z { get; }
@@ -120,6 +121,35 @@ namespace ZwSoft.ZwCAD.Geometry
             }
             m[15] = 1;
             return new Matrix3d(m);
+        }
+
+        /// <summary>
+        /// From a plane's own coordinates to the world: its X axis by the arbitrary axis rule, its Z
+        /// axis the normal.
+        /// </summary>
+        public static Matrix3d PlaneToWorld(Vector3d normal)
+        {
+            double len = normal.Length;
+            double nx = normal.X / len, ny = normal.Y / len, nz = normal.Z / len;
+            // X = (world Y or world Z) x N, then Y = N x X.
+            double ax, ay, az;
+            if (Math.Abs(nx) < 1.0 / 64 && Math.Abs(ny) < 1.0 / 64) { ax = nz; ay = 0; az = -nx; }
+            else { ax = -ny; ay = nx; az = 0; }
+            double alen = Math.Sqrt(ax * ax + ay * ay + az * az);
+            ax /= alen; ay /= alen; az /= alen;
+            double bx = ny * az - nz * ay, by = nz * ax - nx * az, bz = nx * ay - ny * ax;
+            return new Matrix3d(new double[] { ax, bx, nx, 0, ay, by, ny, 0, az, bz, nz, 0, 0, 0, 0, 1 });
+        }
+
+        /// <summary>a after b: (a * b) applied to p is a applied to b applied to p.</summary>
+        public static Matrix3d operator *(Matrix3d a, Matrix3d b)
+        {
+            double[] x = a.M, y = b.M, r = new double[16];
+            for (int i = 0; i < 4; i++)
+                for (int j = 0; j < 4; j++)
+                    for (int k = 0; k < 4; k++)
+                        r[i * 4 + j] += x[i * 4 + k] * y[k * 4 + j];
+            return new Matrix3d(r);
         }
 
         /// <summary>Inverse of the affine transform (linear part inverted by cofactors).</summary>

@@ -56,12 +56,12 @@ namespace BelbeRio.ViewModel.AddMapWindow
         public PlatformMapInfo MapInfo { get; }
 
         /// <summary>
-        /// Runs on a worker thread. When the map needs a key, an empty key returns null without
-        /// contacting the service, and a null key throws at Length. Any failure returns null.
+        /// Runs on a worker thread. When the map needs a key, a null or empty key returns null
+        /// without contacting the service. Any failure returns null.
         /// </summary>
         public ZwOWSManagedLayer TryRequestLayerData(string key)
         {
-            if (MapInfo.NeedKey && key.Length == 0)
+            if (MapInfo.NeedKey && string.IsNullOrEmpty(key))
             {
                 return null;
             }
@@ -75,10 +75,9 @@ namespace BelbeRio.ViewModel.AddMapWindow
             {
                 ZwOWSManagedLayer root = obtain.GetRootLayer();
 
-                // Only the first child layer is loaded. The root must have at least one child, or
-                // the index throws.
-                var layerToLoad = root.GetChild()[0];
-                var newLayerData = obtain.GetLayerData(layerToLoad);
+                // Only the first child layer is loaded; a root without children fails the request.
+                var layerToLoad = root.GetChild().FirstOrDefault();
+                var newLayerData = layerToLoad == null ? null : obtain.GetLayerData(layerToLoad);
 
                 if (newLayerData != null)
                 {
@@ -276,6 +275,7 @@ namespace BelbeRio.ViewModel.AddMapWindow
                 // The copy is made so the resource bitmap can be disposed right away.
                 bitmap.Dispose(); bitmap = null;
                 thisBitmap.Save(ms, ImageFormat.Bmp);
+                thisBitmap.Dispose();
                 ms.Position = 0;
                 BitmapImage obitmap = new BitmapImage();
                 obitmap.BeginInit();
