@@ -282,8 +282,8 @@ namespace BelbeRio.ViewModel
 
             // UI must be set before the commands run, since both cast it to a Window to set
             // DialogResult.
-            this.UI = new View.Windows.NewGeoCoorninateSystemWindow();
-            ((View.Windows.NewGeoCoorninateSystemWindow)UI).DataContext = this;
+            this.UI = new View.Windows.NewGeoCoordinateSystemWindow();
+            ((View.Windows.NewGeoCoordinateSystemWindow)UI).DataContext = this;
         }
         #endregion
 

@@ -600,7 +600,7 @@ namespace BelbeRio.ViewModel
             m_listGeographaCS = new List<GeoCoordinateSystem>();
             foreach (GeoCoordinateSystemCategory csCat in allCsCat)
             {
-                InitGeographaCSList(new ObservableCollection<CoodinateTreeViewModel>(ConverCateGoryToTree(csCat)));
+                InitGeographaCSList(new ObservableCollection<CoordinateTreeViewModel>(ConverCateGoryToTree(csCat)));
                 int csCout = csCat.NumOfCoordinateSystem();
                 for (int i = 0; i < csCout; i++)
                 {
@@ -709,9 +709,9 @@ namespace BelbeRio.ViewModel
         /// Systems in the category are grouped by their major category into one tree node each;
         /// child nodes are named and labelled by system id.
         /// </summary>
-        public List<CoodinateTreeViewModel> ConverCateGoryToTree(GeoCoordinateSystemCategory cat)
+        public List<CoordinateTreeViewModel> ConverCateGoryToTree(GeoCoordinateSystemCategory cat)
         {
-            List<CoodinateTreeViewModel> csTree = new List<CoodinateTreeViewModel>();
+            List<CoordinateTreeViewModel> csTree = new List<CoordinateTreeViewModel>();
             List<GeoCoordinateSystem> csList = new List<GeoCoordinateSystem>();
             int csCout = cat.NumOfCoordinateSystem();
             for (int i = 0; i < csCout; i++)
@@ -722,13 +722,13 @@ namespace BelbeRio.ViewModel
             var csGroup = csList.GroupBy(x => x.CatMajor);
             foreach (var group in csGroup)
             {
-                CoodinateTreeViewModel model = new CoodinateTreeViewModel();
+                CoordinateTreeViewModel model = new CoordinateTreeViewModel();
                 model.Name = group.Key;
                 model.DisplayName = group.Key;
                 var children = group.ToList();
                 foreach (var i in children)
                 {
-                    CoodinateTreeViewModel childMode = new CoodinateTreeViewModel();
+                    CoordinateTreeViewModel childMode = new CoordinateTreeViewModel();
                     childMode.Name = i.Id;
                     childMode.CSInfo = i;
                     childMode.DisplayName = i.Id;
@@ -743,7 +743,7 @@ namespace BelbeRio.ViewModel
         /// Geographic systems are collected from the tree by walking it recursively.
         /// m_listGeographaCS must be created before this runs; entries are appended, not replaced.
         /// </summary>
-        public void InitGeographaCSList(ObservableCollection<CoodinateTreeViewModel> node)
+        public void InitGeographaCSList(ObservableCollection<CoordinateTreeViewModel> node)
         {
             foreach (var cs in node)
             {

@@ -23,7 +23,7 @@ namespace BelbeRio.ViewModel.GeoLocationWindow
         private LatitudeAndLongitude _inputLongitudeAndLatitude = new LatitudeAndLongitude();
         private InsertPoint _inputInsertPoint = new InsertPoint();
         private NorthAngle _inputNorthAngle = new NorthAngle();
-        private SelectedCoordiante _inputCoordiante = new SelectedCoordiante();
+        private SelectedCoordinate _inputCoordiante = new SelectedCoordinate();
 
         public GeoLocationWindowVM(string csId)
         {
@@ -92,7 +92,7 @@ namespace BelbeRio.ViewModel.GeoLocationWindow
 
         public NorthAngle InputNorthAngle { get { return _inputNorthAngle; } }
 
-        public SelectedCoordiante InputCoordiante { get { return _inputCoordiante; } }
+        public SelectedCoordinate InputCoordiante { get { return _inputCoordiante; } }
 
         #region Property
 

@@ -6,7 +6,7 @@ namespace BelbeRio.Model
     /// Groups catalogue entries into projected, geographic and custom lists. Each list stays null
     /// until it is assigned.
     /// </summary>
-    public class CoodinateSystem
+    public class CoordinateSystem
     {
         // 投影坐标系统
         public List<ZcadManagedCSInfo> ProjectedCoordinateSystems { get; set; }

@@ -21,7 +21,7 @@ namespace BelbeRio.ViewModel.GeoLocationWindow
     /// <summary>
     /// 切换坐标系对话框界面逻辑控制
     /// </summary>
-    public class SelectedCoordiante : ViewModelBase
+    public class SelectedCoordinate : ViewModelBase
     {
         /// <summary>
         /// Holds the details of one coordinate system for display. The Set calls notify only when

@@ -4,14 +4,14 @@ using System.Windows.Controls;
 namespace BelbeRio.View.Windows
 {
     /// <summary>
-    /// Interaction logic for NewGeoCoorninateSystemWindow.xaml
+    /// Interaction logic for NewGeoCoordinateSystemWindow.xaml
     /// </summary>
-    public partial class NewGeoCoorninateSystemWindow : Window
+    public partial class NewGeoCoordinateSystemWindow : Window
     {
         /// <summary>
         /// No code-behind logic beyond loading the XAML markup.
         /// </summary>
-        public NewGeoCoorninateSystemWindow()
+        public NewGeoCoordinateSystemWindow()
         {
             InitializeComponent();
         }

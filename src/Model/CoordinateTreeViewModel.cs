@@ -5,11 +5,11 @@ using ZwSoft.ZwCAD.DatabaseServices;
 
 namespace BelbeRio.Model
 {
-    public class CoodinateTreeViewModel
+    public class CoordinateTreeViewModel
     {
-        public CoodinateTreeViewModel()
+        public CoordinateTreeViewModel()
         {
-            Children = new ObservableCollection<CoodinateTreeViewModel>();
+            Children = new ObservableCollection<CoordinateTreeViewModel>();
             // The default view sorts Children by Name in ascending order, so bound trees list
             // children by name rather than in the order they were added.
             ICollectionView view = CollectionViewSource.GetDefaultView(Children);
@@ -18,6 +18,6 @@ namespace BelbeRio.Model
         public string Name { get; set; }
         public string DisplayName { get; set; }
         public GeoCoordinateSystem CSInfo { get; set; }
-        public ObservableCollection<CoodinateTreeViewModel> Children { get; set; }
+        public ObservableCollection<CoordinateTreeViewModel> Children { get; set; }
     }
 }
