@@ -213,7 +213,7 @@ namespace BelbeRio
 
                 // The coordinate system chosen in the dialog, which may differ from the one it was
                 // opened with.
-                re.CoorSysId = vMGeoLocationWindow.InputCoordiante.Id;
+                re.CoorSysId = vMGeoLocationWindow.InputCoordinate.Id;
                 return re;
             }
             else
@@ -355,8 +355,8 @@ namespace BelbeRio
                 string wkt = vMNewCoordinate.GetCurrentCSWKT();
                 // The WKT is stored under the dialog's Name in the "ZWGIS_CRS" store. NewProjCS
                 // writes to the same store.
-                ZwDatabaseHelper.SetCoordianteSystem(wkt, vMNewCoordinate.Name, "ZWGIS_CRS");
-                List<string> wkts = ZwDatabaseHelper.GetCoordianteSystem("ZWGIS_CRS");
+                ZwDatabaseHelper.SetCoordinateSystem(wkt, vMNewCoordinate.Name, "ZWGIS_CRS");
+                List<string> wkts = ZwDatabaseHelper.GetCoordinateSystem("ZWGIS_CRS");
             }
         }
 
@@ -371,9 +371,9 @@ namespace BelbeRio
             if (vMNewCoordinate.ShowModalWindow().Value)
             {
                 string wkt = vMNewCoordinate.GetCurrentCSWKT();
-                ZwDatabaseHelper.SetCoordianteSystem(wkt, vMNewCoordinate.Name, "ZWGIS_CRS");
+                ZwDatabaseHelper.SetCoordinateSystem(wkt, vMNewCoordinate.Name, "ZWGIS_CRS");
                 //测试读取
-                List<string> wkts = ZwDatabaseHelper.GetCoordianteSystem("ZWGIS_CRS");
+                List<string> wkts = ZwDatabaseHelper.GetCoordinateSystem("ZWGIS_CRS");
             }
         }
 

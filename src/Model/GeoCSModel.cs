@@ -14,7 +14,7 @@ namespace BelbeRio.Model
         {
             Name = "GCS WGS 1984";
             GeoCSName = "GCS WGS 1984";
-            AngelUnit = "Degree";
+            AngleUnit = "Degree";
             RadianPerUnit = 0.0174532925199433;
             Primem = "GreenWich";
             PositiveLongitude = 0.0;
@@ -23,7 +23,7 @@ namespace BelbeRio.Model
             LongHalfAxis = 6378137.0;
             ShortHalfAxis = 6356752.0;
             Oblateness = 298.257223563;
-            LinerUnit = "Meter";
+            LinearUnit = "Meter";
         }
 
         /// <summary>
@@ -89,7 +89,7 @@ namespace BelbeRio.Model
 
         public string Name { get; set; }
         public string GeoCSName { get; set; }
-        public string AngelUnit { get; set; }
+        public string AngleUnit { get; set; }
         public double RadianPerUnit { get; set; }
         public string Primem { get; set; }
         public double PositiveLongitude { get; set; }
@@ -98,6 +98,6 @@ namespace BelbeRio.Model
         public double LongHalfAxis { get; set; }
         public double ShortHalfAxis { get; set; }
         public double Oblateness { get; set; }
-        public string LinerUnit { get; set; }
+        public string LinearUnit { get; set; }
     }
 }

@@ -426,7 +426,7 @@ namespace BelbeRio.Utility
         /// Replaces any entry under dictName with an Xrecord holding the name first and the WKT
         /// second.
         /// </summary>
-        public static void SetCoordianteSystem(String sWKT, String csName, String dictName)
+        public static void SetCoordinateSystem(String sWKT, String csName, String dictName)
         {
             Database db = HostApplicationServices.WorkingDatabase;
             using (Transaction pTrans = db.TransactionManager.StartTransaction())
@@ -450,9 +450,9 @@ namespace BelbeRio.Utility
 
         /// <summary>
         /// Returns the type-300 strings in stored order, which is name then WKT when written by
-        /// SetCoordianteSystem, or an empty list if nothing is found.
+        /// SetCoordinateSystem, or an empty list if nothing is found.
         /// </summary>
-        public static List<string> GetCoordianteSystem(String dictName)
+        public static List<string> GetCoordinateSystem(String dictName)
         {
             List<string> csRes = new List<string>();
             Database db = HostApplicationServices.WorkingDatabase;

@@ -15,10 +15,10 @@ namespace BelbeRio.ViewModel
         private string _title;
         private bool _isProjection;
 
-        public ObservableCollection<CSAttributeModel> LinerUnitList { set; get; } = new ObservableCollection<CSAttributeModel>();
+        public ObservableCollection<CSAttributeModel> LinearUnitList { set; get; } = new ObservableCollection<CSAttributeModel>();
         public ObservableCollection<ProjectionModel> ProjectionList { set; get; } = new ObservableCollection<ProjectionModel>();
         public ObservableCollection<CSAttributeModel> GeoCSList { set; get; } = new ObservableCollection<CSAttributeModel>();
-        public ObservableCollection<CSAttributeModel> AngelUnitList { set; get; } = new ObservableCollection<CSAttributeModel>();
+        public ObservableCollection<CSAttributeModel> AngleUnitList { set; get; } = new ObservableCollection<CSAttributeModel>();
         public ObservableCollection<CSAttributeModel> PrimemList { set; get; } = new ObservableCollection<CSAttributeModel>();
         public ObservableCollection<CSAttributeModel> DatumList { set; get; } = new ObservableCollection<CSAttributeModel>();
         public ObservableCollection<ProjectionParaModel> ProjectionParas { set; get; } = new ObservableCollection<ProjectionParaModel>();
@@ -64,7 +64,7 @@ namespace BelbeRio.ViewModel
                 if (selectItem != null)
                 {
                     var geoCSModel = new GeoCSModel(selectItem.wkt);
-                    AngelUnit = geoCSModel.AngelUnit;
+                    AngleUnit = geoCSModel.AngleUnit;
                     RadianPerUnit = geoCSModel.RadianPerUnit;
                     Primem = geoCSModel.Primem;
                     PositiveLongitude = geoCSModel.PositiveLongitude;
@@ -73,20 +73,20 @@ namespace BelbeRio.ViewModel
                     LongHalfAxis = geoCSModel.LongHalfAxis;
                     ShortHalfAxis = geoCSModel.ShortHalfAxis;
                     Oblateness = geoCSModel.Oblateness;
-                    LinerUnit = geoCSModel.LinerUnit;
+                    LinearUnit = geoCSModel.LinearUnit;
                 }
                 RaisePropertyChanged("GeoCSName");
             }
         }
-        public string AngelUnit 
+        public string AngleUnit 
         { 
-            get => _angelUnit; 
+            get => _angleUnit; 
             set
             {
-                _angelUnit = value;
-                RaisePropertyChanged("AngelUnit");
-                if (AngelUnitList is null) return;
-                var selectItem = AngelUnitList.FirstOrDefault(item => string.Compare(value, item.name, true) == 0);
+                _angleUnit = value;
+                RaisePropertyChanged("AngleUnit");
+                if (AngleUnitList is null) return;
+                var selectItem = AngleUnitList.FirstOrDefault(item => string.Compare(value, item.name, true) == 0);
                 if (selectItem != null)
                 {
                     double value2;
@@ -210,20 +210,20 @@ namespace BelbeRio.ViewModel
                 RaisePropertyChanged("Oblateness");
             }
         }
-        public string LinerUnit
+        public string LinearUnit
         {
-            get => _linerUnit;
+            get => _linearUnit;
             set
             {
-                _linerUnit = value;
-                var selectItem = LinerUnitList.FirstOrDefault(item => string.Compare(value, item.name, true) == 0);
+                _linearUnit = value;
+                var selectItem = LinearUnitList.FirstOrDefault(item => string.Compare(value, item.name, true) == 0);
                 if (selectItem != null)
                 {
                     double value2;
                     double.TryParse(selectItem.wkt.Replace("UNIT[\"" + value + "\",", "").Replace("]", ""), NumberStyles.Float, CultureInfo.InvariantCulture, out value2);
                     MeterPerUnit = value2;
                 }
-                RaisePropertyChanged("LinerUnit");
+                RaisePropertyChanged("LinearUnit");
             }
         }
         public double MeterPerUnit
@@ -246,10 +246,10 @@ namespace BelbeRio.ViewModel
         {
             get
             {
-                return new BaseCommand(CommandOK_Excuse);
+                return new BaseCommand(CommandOK_Execute);
             }
         }
-        public void CommandOK_Excuse(object sender)
+        public void CommandOK_Execute(object sender)
         {
             var theWindow = UI as Window;
             theWindow.DialogResult = true;
@@ -259,10 +259,10 @@ namespace BelbeRio.ViewModel
         {
             get
             {
-                return new BaseCommand(CommandCancel_Excuse);
+                return new BaseCommand(CommandCancel_Execute);
             }
         }
-        public void CommandCancel_Excuse(object sender)
+        public void CommandCancel_Execute(object sender)
         {
             var theWindow = UI as Window;
             theWindow.DialogResult = false;
@@ -276,7 +276,7 @@ namespace BelbeRio.ViewModel
         public string ProjCSTemplate = "PROJCS[\"{0}\",{1},PROJECTION[\"{2}\"],{3}UNIT[\"{4}\",{5}]]";
         public string ParamTemplate = "PARAMETER[\"{0}\",{1}]";
         private string _geoCSName = "GCS_WGS_1984";
-        private string _angelUnit = "Degree";
+        private string _angleUnit = "Degree";
         private double _radianPerUnit = 0.0174532925199433;
         private string _primem = "Greenwich";
         private double _positiveLongitude = 0;
@@ -288,12 +288,12 @@ namespace BelbeRio.ViewModel
         /// This field holds the inverse flattening, 1/f, not f.
         /// </summary>
         private double _oblateness = 298.257223563;
-        private string _linerUnit = "Meter";
+        private string _linearUnit = "Meter";
         private double _meterPerUnit = 1.0;
         private string _projection = "Mercator";
 
         /// <summary>
-        /// The window has to exist and be bound before InitCSInfomation, because the titles it sets
+        /// The window has to exist and be bound before InitCSInformation, because the titles it sets
         /// are shown through bindings.
         /// </summary>
         public VM_NewCoordinate(bool isProjection)
@@ -302,9 +302,9 @@ namespace BelbeRio.ViewModel
             UI = theWindow;
             IsProjection = isProjection;
             theWindow.DataContext = this;
-            InitCSInfomation();
+            InitCSInformation();
         }
-        public void InitCSInfomation()
+        public void InitCSInformation()
         {
             if (IsProjection)
             {
@@ -320,7 +320,7 @@ namespace BelbeRio.ViewModel
         }
         public string GetCurrentCSWKT()
         {
-            string geoCSResult = string.Format(CultureInfo.InvariantCulture, GeoCSTemplate, Name, Datum, SpheroId, LongHalfAxis, Oblateness, Primem, PositiveLongitude, AngelUnit, RadianPerUnit);
+            string geoCSResult = string.Format(CultureInfo.InvariantCulture, GeoCSTemplate, Name, Datum, SpheroId, LongHalfAxis, Oblateness, Primem, PositiveLongitude, AngleUnit, RadianPerUnit);
             if (!IsProjection)
             {
                 return geoCSResult;
@@ -335,7 +335,7 @@ namespace BelbeRio.ViewModel
                     paramJoinResult += string.Format(CultureInfo.InvariantCulture, ParamTemplate, item.ParaName, item.ParaValue) + ",";
                 }
                 // geoCSResult is nested inside the projected CS, so both share Name.
-                return string.Format(CultureInfo.InvariantCulture, ProjCSTemplate, Name, geoCSResult, Projection, paramJoinResult, LinerUnit, MeterPerUnit);
+                return string.Format(CultureInfo.InvariantCulture, ProjCSTemplate, Name, geoCSResult, Projection, paramJoinResult, LinearUnit, MeterPerUnit);
             }
         }
     }

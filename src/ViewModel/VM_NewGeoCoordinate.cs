@@ -15,7 +15,7 @@ namespace BelbeRio.ViewModel
     /// </summary>
     class VM_NewGeoCoordinate : BaseViewModel
     { 
-        public ObservableCollection<CSAttributeModel> AngelUnitList { get; set; }
+        public ObservableCollection<CSAttributeModel> AngleUnitList { get; set; }
 
         public ObservableCollection<CSAttributeModel> PrimemList { get; set; }
 
@@ -23,7 +23,7 @@ namespace BelbeRio.ViewModel
 
         private string _name;
 
-        private string _angelUnit;
+        private string _angleUnit;
 
         private double _radianPerUnit;
 
@@ -59,25 +59,25 @@ namespace BelbeRio.ViewModel
             }
         }
 
-        public string AngelUnit
+        public string AngleUnit
         {
-            get { return _angelUnit; }
+            get { return _angleUnit; }
             set
             {
-                _angelUnit = value;
-                RaisePropertyChanged("AngelUnit");
-                if (null == AngelUnitList) return;
+                _angleUnit = value;
+                RaisePropertyChanged("AngleUnit");
+                if (null == AngleUnitList) return;
                 // Lookup is case-insensitive; a name not in the list leaves RadianPerUnit
                 // unchanged.
-                var angelUnit = AngelUnitList.FirstOrDefault(item => string.Compare(value, item.name, true) == 0);
-                if (null != angelUnit)
+                var angleUnit = AngleUnitList.FirstOrDefault(item => string.Compare(value, item.name, true) == 0);
+                if (null != angleUnit)
                 {
-                    double RadianPerUnit;
+                    double radianPerUnit;
                     // Strips the UNIT["name", prefix and closing brackets to leave the scale
                     // number; if parsing fails TryParse yields 0, which then becomes
                     // RadianPerUnit.
-                    double.TryParse(angelUnit.wkt.Replace("UNIT[\"" + value + "\",", "").Replace("]", ""), NumberStyles.Float, CultureInfo.InvariantCulture, out RadianPerUnit);
-                    this.RadianPerUnit = RadianPerUnit;
+                    double.TryParse(angleUnit.wkt.Replace("UNIT[\"" + value + "\",", "").Replace("]", ""), NumberStyles.Float, CultureInfo.InvariantCulture, out radianPerUnit);
+                    this.RadianPerUnit = radianPerUnit;
                 }
             }
         }
@@ -238,9 +238,9 @@ namespace BelbeRio.ViewModel
         /// <summary>
         /// Each get builds a new command object.
         /// </summary>
-        public BaseCommand CommandOK => new BaseCommand(CommandOK_Excuse);
+        public BaseCommand CommandOK => new BaseCommand(CommandOK_Execute);
 
-        public BaseCommand CommandCancel => new BaseCommand(CommandCancel_Excuse);
+        public BaseCommand CommandCancel => new BaseCommand(CommandCancel_Execute);
 
 
         public GeoCoordinateSystem GeoCs { get; set; } = null;
@@ -256,7 +256,7 @@ namespace BelbeRio.ViewModel
             {
                 GeoCs = geoCoordinateSystem;
                 Name = geoCoordinateSystem.Id;
-                AngelUnit = geoCoordinateSystem.StringUnit;
+                AngleUnit = geoCoordinateSystem.StringUnit;
                 // This overwrites the Id assigned two lines above, so the dialog always opens with
                 // this default name.
                 Name = "NewGeographCoordinate";
@@ -287,16 +287,16 @@ namespace BelbeRio.ViewModel
         }
         #endregion
 
-        public void CommandOK_Excuse(object sender)
+        public void CommandOK_Execute(object sender)
         {
             var window = this.UI as System.Windows.Window;
             window.DialogResult = true;
 
 
 
-            // When AngelUnit is not a key, FirstOrDefault returns a default pair and u.Value is
+            // When AngleUnit is not a key, FirstOrDefault returns a default pair and u.Value is
             // the default of the value type.
-            var u = CoordinateSystemUtility.g_Dic_CSUnit.FirstOrDefault(item => (item.Key == AngelUnit));
+            var u = CoordinateSystemUtility.g_Dic_CSUnit.FirstOrDefault(item => (item.Key == AngleUnit));
 
 
             //和坐标相关的参数直接修改BaseCS
@@ -317,7 +317,7 @@ namespace BelbeRio.ViewModel
         }
 
 
-        public void CommandCancel_Excuse(object sender)
+        public void CommandCancel_Execute(object sender)
         {
             var window = this.UI as System.Windows.Window;
             window.DialogResult = false;

@@ -17,7 +17,7 @@ namespace BelbeRio.ViewModel
     /// </summary>
     class VM_NewProjCoordinate:BaseViewModel
     {
-        public ObservableCollection<CSAttributeModel> LinerUnitList { get; set; }
+        public ObservableCollection<CSAttributeModel> LinearUnitList { get; set; }
         public ObservableCollection<ProjectionModel> ProjectionList { get; set; }
         public ObservableCollection<GeoCoordinateSystem> GeoCSList { get; set; }
         public ObservableCollection<ProjectionParaModel> ProjectionParas { get; set; }
@@ -26,7 +26,7 @@ namespace BelbeRio.ViewModel
 
         string _name;
         string _geoCSName = "GCS_WGS_1984";//投影坐标系用到的geogcs
-        string _angelUnit = "Degree";
+        string _angleUnit = "Degree";
         double _radianPerUnit = 0.0174532925199433;
         string _primem = "Greenwich";
         double _positiveLongitude = 0;
@@ -35,7 +35,7 @@ namespace BelbeRio.ViewModel
         double _longHalfAxis = 6378137;
         double _shortHalfAxis = 6356752;
         double _oblateness = 298.257223563;
-        string _linerUnit = "Meter";
+        string _linearUnit = "Meter";
         double _meterPerUnit = 1;
         string _projection = "Mercator";
         #region Properties
@@ -74,12 +74,12 @@ namespace BelbeRio.ViewModel
             }
         }
 
-        public string AngelUnit
+        public string AngleUnit
         {
-            get { return _angelUnit; }
+            get { return _angleUnit; }
             set
             {
-                _angelUnit = value;
+                _angleUnit = value;
             }
         }
 
@@ -164,22 +164,22 @@ namespace BelbeRio.ViewModel
         }
 
 
-        public string LinerUnit
+        public string LinearUnit
         {
-            get { return _linerUnit; }
+            get { return _linearUnit; }
             set
             {
-                _linerUnit = value;
-                var linerUnit = LinerUnitList.FirstOrDefault(item => string.Compare(value, item.name, true) == 0);
-                if (null != linerUnit)
+                _linearUnit = value;
+                var linearUnit = LinearUnitList.FirstOrDefault(item => string.Compare(value, item.name, true) == 0);
+                if (null != linearUnit)
                 {
                     double meterPerUnit;
                     // Same parsing as the angular unit: UNIT["name", and brackets are stripped to
                     // leave meters per unit, and a failed parse yields 0.
-                    double.TryParse(linerUnit.wkt.Replace("UNIT[\"" + value + "\",", "").Replace("]", ""), NumberStyles.Float, CultureInfo.InvariantCulture, out meterPerUnit);
+                    double.TryParse(linearUnit.wkt.Replace("UNIT[\"" + value + "\",", "").Replace("]", ""), NumberStyles.Float, CultureInfo.InvariantCulture, out meterPerUnit);
                     this.MeterPerUnit = meterPerUnit;
                 }
-                RaisePropertyChanged("LinerUnit");
+                RaisePropertyChanged("LinearUnit");
             }
         }
 
@@ -207,20 +207,20 @@ namespace BelbeRio.ViewModel
 
 
 
-        public BaseCommand CommandOK => new BaseCommand(CommandOK_Excuse);
+        public BaseCommand CommandOK => new BaseCommand(CommandOK_Execute);
 
-        public BaseCommand CommandCancel => new BaseCommand(CommandCancel_Excuse);
+        public BaseCommand CommandCancel => new BaseCommand(CommandCancel_Execute);
         #endregion
 
         /// <summary>
         /// OK writes the edited values into ProjectionCS; the geographic systems offered for
-        /// GeoCSName come from listGeographaCS.
+        /// GeoCSName come from listGeographicCS.
         /// </summary>
-        public VM_NewProjCoordinate(GeoCoordinateSystem geoCoordinateSystem, List<GeoCoordinateSystem> listGeographaCS)
+        public VM_NewProjCoordinate(GeoCoordinateSystem geoCoordinateSystem, List<GeoCoordinateSystem> listGeographicCS)
         {
             ProjectionCS = geoCoordinateSystem;
-            GeoCSList = new ObservableCollection<GeoCoordinateSystem>(listGeographaCS);
-            LinerUnitList = new ObservableCollection<CSAttributeModel>();
+            GeoCSList = new ObservableCollection<GeoCoordinateSystem>(listGeographicCS);
+            LinearUnitList = new ObservableCollection<CSAttributeModel>();
             ProjectionParas = new ObservableCollection<ProjectionParaModel>();
             Name = "NewProjectedCoordinate";
             // No geographic system has the Id "WGS_1984", so this only stores the name and leaves
@@ -233,14 +233,14 @@ namespace BelbeRio.ViewModel
             ((View.Windows.NewProjectedCoordinateSystem)UI).DataContext = this;
         }
 
-        public void CommandOK_Excuse(object sender)
+        public void CommandOK_Execute(object sender)
         {
             var window = this.UI as System.Windows.Window;
             window.DialogResult = true;
 
 
-            // An AngelUnit missing from the dictionary gives the default value of the pair.
-            var u = CoordinateSystemUtility.g_Dic_CSUnit.FirstOrDefault(item => (item.Key == AngelUnit));
+            // An AngleUnit missing from the dictionary gives the default value of the pair.
+            var u = CoordinateSystemUtility.g_Dic_CSUnit.FirstOrDefault(item => (item.Key == AngleUnit));
 
             //和坐标相关的参数直接修改BaseCS
             ProjectionCS.Id = Name;
@@ -258,7 +258,7 @@ namespace BelbeRio.ViewModel
             Close();
         }
 
-        public void CommandCancel_Excuse(object sender)
+        public void CommandCancel_Execute(object sender)
         {
             var window = this.UI as System.Windows.Window;
             window.DialogResult = false;

@@ -44,7 +44,7 @@ namespace BelbeRio.ViewModel
         private const double USSurveyFeetToMeter = 0.3048006096012192;
         private const double kMmPerInch = 25.4;
 
-        public List<GeoCoordinateSystem> m_listGeographaCS { get; set; }
+        public List<GeoCoordinateSystem> m_listGeographicCS { get; set; }
         private VM_CSDetail _csDetail;
 
 
@@ -260,22 +260,22 @@ namespace BelbeRio.ViewModel
             IsNoCSSelected = false;
         }
 
-        public BaseCommand CommandNewCSPopup => new BaseCommand(CommandNewCSPopup_Excuse);
-        public void CommandNewCSPopup_Excuse(object sender)
+        public BaseCommand CommandNewCSPopup => new BaseCommand(CommandNewCSPopup_Execute);
+        public void CommandNewCSPopup_Execute(object sender)
         {
             ShowPopup = true;
         }
 
-        public BaseCommand CommandOK => new BaseCommand(CommandOK_Excute);
-        public void CommandOK_Excute(object sender)
+        public BaseCommand CommandOK => new BaseCommand(CommandOK_Execute);
+        public void CommandOK_Execute(object sender)
         {
             Window window = this.UI as Window;
             if (CurrentCSInfo != null && !IsSelectCS)
             {
 
-                Database acckDb = ApplicationService.DocumentManager.MdiActiveDocument.Database;
+                Database db = ApplicationService.DocumentManager.MdiActiveDocument.Database;
                 using (DocumentLock documentLock = ApplicationService.DocumentManager.MdiActiveDocument.LockDocument())
-                using (Transaction acckTrans = acckDb.TransactionManager.StartTransaction())
+                using (Transaction trans = db.TransactionManager.StartTransaction())
                 {
                     // The unit is matched by display name, so CurrentUnitsName must equal a
                     // UnitsModel name exactly; an unmatched name leaves the drawing units
@@ -283,65 +283,65 @@ namespace BelbeRio.ViewModel
                     UnitsModel model = ListUnitValues.FirstOrDefault(item => item.Name.Equals(CurrentUnitsName));
                     if (model != null)
                     {
-                        acckDb.Insunits = model.UnitCode;
+                        db.Insunits = model.UnitCode;
                     }
                     else
                     {
-                        acckDb.Insunits = UnitsValue.Undefined;
+                        db.Insunits = UnitsValue.Undefined;
                     }
-                    ObjectId geoDataObjId = GeoLocationData.GetGeoLocationObjId(acckDb);
+                    ObjectId geoDataObjId = GeoLocationData.GetGeoLocationObjId(db);
                     if (!geoDataObjId.IsNull)
                     {
                         //修改地理数据
-                        GeoLocationData acckGeoData = (GeoLocationData)acckTrans.GetObject(geoDataObjId, OpenMode.ForRead);
+                        GeoLocationData geoData = (GeoLocationData)trans.GetObject(geoDataObjId, OpenMode.ForRead);
                         // When the drawing already holds geo data for this same system, only the
                         // coordinate type is set and the dialog closes without creating a new
                         // object or updating the map. The object is opened for write only here.
-                        if (acckGeoData != null && acckGeoData.CoordinateSystem == CurrentCSInfo.Id)
+                        if (geoData != null && geoData.CoordinateSystem == CurrentCSInfo.Id)
                         {
-                            acckGeoData.UpgradeOpen();
-                            acckGeoData.CoordType = CoordinateType.Projected;
+                            geoData.UpgradeOpen();
+                            geoData.CoordType = CoordinateType.Projected;
                             window.DialogResult = true;
-                            acckTrans.Commit();
+                            trans.Commit();
                             Close();
                             return;
                         }
                     }
-                    BlockTable acckBlkTbl = (BlockTable)acckTrans.GetObject(acckDb.BlockTableId, OpenMode.ForRead);
-                    BlockTableRecord acckBlkTblRcd = (BlockTableRecord)acckTrans.GetObject(acckBlkTbl[BlockTableRecord.ModelSpace], OpenMode.ForRead);
-                    using (GeoLocationData acckNewGeoData = new GeoLocationData())
+                    BlockTable blkTbl = (BlockTable)trans.GetObject(db.BlockTableId, OpenMode.ForRead);
+                    BlockTableRecord blkTblRcd = (BlockTableRecord)trans.GetObject(blkTbl[BlockTableRecord.ModelSpace], OpenMode.ForRead);
+                    using (GeoLocationData newGeoData = new GeoLocationData())
                     {
-                        acckNewGeoData.BlockId = acckBlkTblRcd.Id;
-                        acckNewGeoData.CoordinateSystem = CurrentCSInfo.Id;
+                        newGeoData.BlockId = blkTblRcd.Id;
+                        newGeoData.CoordinateSystem = CurrentCSInfo.Id;
                         // Horizontal and vertical units follow the drawing's insertion units,
                         // which were set just above from the chosen unit name, so this assignment
                         // must come after that step.
-                        acckNewGeoData.HorizontalUnits = acckNewGeoData.VerticalUnits = acckDb.Insunits;
-                        acckNewGeoData.CoordType = CoordinateType.Projected;
+                        newGeoData.HorizontalUnits = newGeoData.VerticalUnits = db.Insunits;
+                        newGeoData.CoordType = CoordinateType.Projected;
                         // Only projected systems rescale the design point, dividing it by the
                         // vertical unit scale so the point is expressed in the drawing's insertion
                         // units.
                         if (CurrentCSInfo.Type == GeoCSType.Projected)
                         {
-                            acckNewGeoData.DesignPoint = acckNewGeoData.DesignPoint / acckNewGeoData.VerticalUnitsScale;
+                            newGeoData.DesignPoint = newGeoData.DesignPoint / newGeoData.VerticalUnitsScale;
                         }
                         // The transformation matrix must be rebuilt after the system, units and
                         // design point are set, because the lon/lat conversion below depends on
                         // it.
-                        acckNewGeoData.UpdateTransformationMatrix();
-                        acckNewGeoData.postToDb();
+                        newGeoData.UpdateTransformationMatrix();
+                        newGeoData.postToDb();
                         // The new object is posted to the database before it is registered with
                         // the transaction; the conversion to lon/lat further down runs on the
                         // posted object.
-                        acckTrans.AddNewlyCreatedDBObject(acckNewGeoData, true);
+                        trans.AddNewlyCreatedDBObject(newGeoData, true);
 
                         // 设置新地理数据对象的默认地图数据
-                        Point3d defMapCenter = acckNewGeoData.TransformToLonLatAlt(acckNewGeoData.DesignPoint);
-                        acckDb.Longitude = defMapCenter.X;
-                        acckDb.Latitude = defMapCenter.Y;
-                        acckDb.NorthDirection = acckNewGeoData.NorthDirectionRad;
+                        Point3d defMapCenter = newGeoData.TransformToLonLatAlt(newGeoData.DesignPoint);
+                        db.Longitude = defMapCenter.X;
+                        db.Latitude = defMapCenter.Y;
+                        db.NorthDirection = newGeoData.NorthDirectionRad;
                     }
-                    acckTrans.Commit();
+                    trans.Commit();
                     // The map refresh runs only after the commit, so it sees the new geo data.
                     ZwGeoManaged.ZwGeoCRSManaged.UpdateCRSandMap(true);
                 }
@@ -352,8 +352,8 @@ namespace BelbeRio.ViewModel
             Close();
         }
 
-        public BaseCommand CommandCancel => new BaseCommand(CommandCancel_Excute);
-        public void CommandCancel_Excute(object sender)
+        public BaseCommand CommandCancel => new BaseCommand(CommandCancel_Execute);
+        public void CommandCancel_Execute(object sender)
         {
             Window window = this.UI as Window;
             window.DialogResult = false;
@@ -366,8 +366,8 @@ namespace BelbeRio.ViewModel
             ZwSoft.ZwCAD.ApplicationServices.Application.InvokeHelp(null, null);
         }
 
-        public BaseCommand CommandNewCS => new BaseCommand(CommandNewCS_Excute);
-        public void CommandNewCS_Excute(object sender)
+        public BaseCommand CommandNewCS => new BaseCommand(CommandNewCS_Execute);
+        public void CommandNewCS_Execute(object sender)
         {
             string arg = sender as string;
             // New geographic systems start from WGS 1984; any other argument starts a projected
@@ -394,7 +394,7 @@ namespace BelbeRio.ViewModel
                 GeoCoordinateSystem csInfo = GeoCoordinateSystem.Create(prjId);
                 if (csInfo != null)
                 {
-                    VM_NewProjCoordinate Dialog = new VM_NewProjCoordinate(csInfo, m_listGeographaCS);
+                    VM_NewProjCoordinate Dialog = new VM_NewProjCoordinate(csInfo, m_listGeographicCS);
                     bool? result = Dialog.ShowModalWindow();
                     if (result.Value)
                     {
@@ -404,12 +404,12 @@ namespace BelbeRio.ViewModel
             }
         }
 
-        public BaseCommand CommandImportCS => new BaseCommand(CommandImportCS_Excute);
+        public BaseCommand CommandImportCS => new BaseCommand(CommandImportCS_Execute);
 
         /// <summary>
         /// Imports a coordinate system from a WKT file (.prj) as a custom system.
         /// </summary>
-        public void CommandImportCS_Excute(object sender)
+        public void CommandImportCS_Execute(object sender)
         {
             System.Windows.Forms.OpenFileDialog ofd = new System.Windows.Forms.OpenFileDialog();
             ofd.Filter = "WKT (*.prj)|*.prj";
@@ -440,7 +440,7 @@ namespace BelbeRio.ViewModel
             // appears in the list, it replaces this selection below.
             CS_SelectionChange(CoordinateSystems.Count > 0 ? CoordinateSystems[0] : null);
             Database dwgDb = ApplicationService.DocumentManager.MdiActiveDocument.Database;
-            using (Transaction acckTrans = dwgDb.TransactionManager.StartTransaction())
+            using (Transaction trans = dwgDb.TransactionManager.StartTransaction())
             {
                 // 地理坐标系名称
                 ObjectId geoDataObjId = GeoLocationData.GetGeoLocationObjId(dwgDb);
@@ -448,7 +448,7 @@ namespace BelbeRio.ViewModel
                 {
                     try
                     {
-                        GeoLocationData geoData = (GeoLocationData)acckTrans.GetObject(geoDataObjId, OpenMode.ForRead);
+                        GeoLocationData geoData = (GeoLocationData)trans.GetObject(geoDataObjId, OpenMode.ForRead);
                         var csId = geoData.CoordinateSystem;
                         GeoCoordinateSystem geocs = GeoCoordinateSystem.Create(csId);
                         if (geocs != null)
@@ -504,7 +504,7 @@ namespace BelbeRio.ViewModel
             InitCoordinateSystemByPoint(new Point3d(longitude,latitude,0));
             CS_SelectionChange(CoordinateSystems.Count > 0 ? CoordinateSystems[0] : null);
             Database dwgDb = ApplicationService.DocumentManager.MdiActiveDocument.Database;
-            using (Transaction acckTrans = dwgDb.TransactionManager.StartTransaction())
+            using (Transaction trans = dwgDb.TransactionManager.StartTransaction())
             {
                 // 地理坐标系名称
                 ObjectId geoDataObjId = GeoLocationData.GetGeoLocationObjId(dwgDb);
@@ -512,7 +512,7 @@ namespace BelbeRio.ViewModel
                 {
                     try
                     {
-                        GeoLocationData geoData = (GeoLocationData)acckTrans.GetObject(geoDataObjId, OpenMode.ForRead);
+                        GeoLocationData geoData = (GeoLocationData)trans.GetObject(geoDataObjId, OpenMode.ForRead);
                         var csId = geoData.CoordinateSystem;
                         GeoCoordinateSystem geocs = GeoCoordinateSystem.Create(csId);
                         if (geocs != null)
@@ -597,12 +597,12 @@ namespace BelbeRio.ViewModel
             // 枚举所有坐标系统并加载到控件中
             GeoCoordinateSystemCategory[] allCsCat = GeoCoordinateSystemCategory.createAll();
             // The geographic systems are kept for the new projected system dialog.
-            m_listGeographaCS = new List<GeoCoordinateSystem>();
+            m_listGeographicCS = new List<GeoCoordinateSystem>();
             foreach (GeoCoordinateSystemCategory csCat in allCsCat)
             {
-                InitGeographaCSList(new ObservableCollection<CoordinateTreeViewModel>(ConverCateGoryToTree(csCat)));
-                int csCout = csCat.NumOfCoordinateSystem();
-                for (int i = 0; i < csCout; i++)
+                InitGeographicCSList(new ObservableCollection<CoordinateTreeViewModel>(ConvertCategoryToTree(csCat)));
+                int csCount = csCat.NumOfCoordinateSystem();
+                for (int i = 0; i < csCount; i++)
                 {
                     GeoCoordinateSystem cs = csCat.getCoordinateSystemAt(i);
                     CSDataGridModel model = new CSDataGridModel();
@@ -709,12 +709,12 @@ namespace BelbeRio.ViewModel
         /// Systems in the category are grouped by their major category into one tree node each;
         /// child nodes are named and labelled by system id.
         /// </summary>
-        public List<CoordinateTreeViewModel> ConverCateGoryToTree(GeoCoordinateSystemCategory cat)
+        public List<CoordinateTreeViewModel> ConvertCategoryToTree(GeoCoordinateSystemCategory cat)
         {
             List<CoordinateTreeViewModel> csTree = new List<CoordinateTreeViewModel>();
             List<GeoCoordinateSystem> csList = new List<GeoCoordinateSystem>();
-            int csCout = cat.NumOfCoordinateSystem();
-            for (int i = 0; i < csCout; i++)
+            int csCount = cat.NumOfCoordinateSystem();
+            for (int i = 0; i < csCount; i++)
             {
                 GeoCoordinateSystem cs = cat.getCoordinateSystemAt(i);
                 csList.Add(cs);
@@ -728,11 +728,11 @@ namespace BelbeRio.ViewModel
                 var children = group.ToList();
                 foreach (var i in children)
                 {
-                    CoordinateTreeViewModel childMode = new CoordinateTreeViewModel();
-                    childMode.Name = i.Id;
-                    childMode.CSInfo = i;
-                    childMode.DisplayName = i.Id;
-                    model.Children.Add(childMode);
+                    CoordinateTreeViewModel childModel = new CoordinateTreeViewModel();
+                    childModel.Name = i.Id;
+                    childModel.CSInfo = i;
+                    childModel.DisplayName = i.Id;
+                    model.Children.Add(childModel);
                 }
                 csTree.Add(model);
             }
@@ -741,19 +741,19 @@ namespace BelbeRio.ViewModel
 
         /// <summary>
         /// Geographic systems are collected from the tree by walking it recursively.
-        /// m_listGeographaCS must be created before this runs; entries are appended, not replaced.
+        /// m_listGeographicCS must be created before this runs; entries are appended, not replaced.
         /// </summary>
-        public void InitGeographaCSList(ObservableCollection<CoordinateTreeViewModel> node)
+        public void InitGeographicCSList(ObservableCollection<CoordinateTreeViewModel> node)
         {
             foreach (var cs in node)
             {
                 if (cs.CSInfo != null && cs.CSInfo.Type == GeoCSType.Geographic)
                 {
-                    m_listGeographaCS.Add(cs.CSInfo);
+                    m_listGeographicCS.Add(cs.CSInfo);
                 }
                 if (cs.Children != null && cs.Children.Count > 0)
                 {
-                    InitGeographaCSList(cs.Children);
+                    InitGeographicCSList(cs.Children);
                 }
             }
         }

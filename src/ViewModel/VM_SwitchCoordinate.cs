@@ -65,18 +65,18 @@ namespace BelbeRio.ViewModel
         private string CurrentOutPath = "";
 
         #region Command
-        public BaseCommand CloseingCommand
+        public BaseCommand ClosingCommand
         {
             get
             {
-                return new BaseCommand(Closeing_Excuse);
+                return new BaseCommand(Closing_Execute);
             }
         }
         /// <summary>
         /// Closing the window only asks the worker to stop. The worker checks this between
         /// entities, and the uncommitted transaction is discarded.
         /// </summary>
-        public void Closeing_Excuse(Object sender)
+        public void Closing_Execute(Object sender)
         {
             if (worker.IsBusy && worker.WorkerSupportsCancellation)
             {
@@ -87,11 +87,11 @@ namespace BelbeRio.ViewModel
         {
             get
             {
-                return new BaseCommand(CommandCancel_Excuse);
+                return new BaseCommand(CommandCancel_Execute);
             }
         }
 
-        public void CommandCancel_Excuse(Object sender)
+        public void CommandCancel_Execute(Object sender)
         {
             this.Close();
         }
@@ -100,10 +100,10 @@ namespace BelbeRio.ViewModel
         {
             get
             {
-                return new BaseCommand(SelectPath_Excuse);
+                return new BaseCommand(SelectPath_Execute);
             }
         }
-        public void SelectPath_Excuse(Object sender)
+        public void SelectPath_Execute(Object sender)
         {
             System.Windows.Forms.SaveFileDialog sfd = new System.Windows.Forms.SaveFileDialog();
             sfd.Filter = BelbeRioRes.IDS_GEO_SWITCH_CS_SAVE_FILE_FILTER;
@@ -118,7 +118,7 @@ namespace BelbeRio.ViewModel
         {
             get
             {
-                return new BaseCommand(SelectCS_Excuse);
+                return new BaseCommand(SelectCS_Execute);
             }
         }
         /// <summary>
@@ -126,7 +126,7 @@ namespace BelbeRio.ViewModel
         /// target. Choosing the input system writes a new geolocation object into the active
         /// drawing's model space right away, before any conversion runs.
         /// </summary>
-        public void SelectCS_Excuse(Object sender)
+        public void SelectCS_Execute(Object sender)
         {
             string val = sender as string;
             var vmSetCoordinate = new VM_SetCoordinate(true);
@@ -178,10 +178,10 @@ namespace BelbeRio.ViewModel
         {
             get
             {
-                return new BaseCommand(ViewLog_Excute);
+                return new BaseCommand(ViewLog_Execute);
             }
         }
-        public void ViewLog_Excute(Object sender)
+        public void ViewLog_Execute(Object sender)
         {
             ShowLog = !ShowLog;
         }
@@ -190,7 +190,7 @@ namespace BelbeRio.ViewModel
         {
             get
             {
-                return new BaseCommand(StartConvert_Excute);
+                return new BaseCommand(StartConvert_Execute);
             }
         }
         /// <summary>
@@ -198,7 +198,7 @@ namespace BelbeRio.ViewModel
         /// confirmation to overwrite. Only after that are both coordinate systems checked, and the
         /// transformer built before the worker starts.
         /// </summary>
-        public void StartConvert_Excute(Object sender)
+        public void StartConvert_Execute(Object sender)
         {
             if (string.IsNullOrEmpty(OutputPath))
             {
@@ -238,7 +238,7 @@ namespace BelbeRio.ViewModel
                 WindowManager.ErrorMessageWindow(BelbeRioRes.IDS_GEO_SWITCH_CS_DLG_OUTPUT_CS_NULL);
                 return;
             }
-            // The source is always EPSG 4326, because TransfromPoint first turns drawing points
+            // The source is always EPSG 4326, because TransformPoint first turns drawing points
             // into longitude and latitude through the drawing's geolocation. The input system only
             // drives that geolocation.
             geoTransformer = GeoCoordinateSystemTransformer.Create("4326", OutputCrsDef);
@@ -436,8 +436,8 @@ namespace BelbeRio.ViewModel
                 // Subtracting the Z component leaves only the XY diagonal, so elevation
                 // differences do not change the ratio.
                 vec0 = vec0 - (new Point3d(0, 0, vec0.Z) - new Point3d(0, 0, 0));
-                TransfromPoint(geoLocationData, ref ptMax);
-                TransfromPoint(geoLocationData, ref ptMin);
+                TransformPoint(geoLocationData, ref ptMax);
+                TransformPoint(geoLocationData, ref ptMin);
                 Vector3d vec1 = ptMax - ptMin;
                 vec1 = vec1 - (new Point3d(0, 0, vec1.Z) - new Point3d(0, 0, 0));
                 result = vec1.Length / vec0.Length;
@@ -559,7 +559,7 @@ namespace BelbeRio.ViewModel
         /// Returns false when either input is missing or the CAD runtime throws; the point may
         /// already hold the intermediate value when the second step throws.
         /// </summary>
-        public bool TransfromPoint(GeoLocationData geoLocationData, ref Point3d pt)
+        public bool TransformPoint(GeoLocationData geoLocationData, ref Point3d pt)
         {
             bool res = false;
             if (geoLocationData == null || geoTransformer == null)
@@ -619,20 +619,20 @@ namespace BelbeRio.ViewModel
         /// short arcs get the minimum of 3. If any point fails, the function returns false before
         /// anything is appended, and the original curve stays.
         /// </summary>
-        public bool TransfromAsPolyline(Transaction trans, GeoLocationData geoLocationData, Curve curve, BlockTableRecord btr)
+        public bool TransformAsPolyline(Transaction trans, GeoLocationData geoLocationData, Curve curve, BlockTableRecord btr)
         {
             Double startParam = curve.StartParam;
             Double endParam = curve.EndParam;
-            Curve3d curve1 = curve.GetGeCurve();
-            if (curve1 == null) return false;
+            Curve3d geCurve = curve.GetGeCurve();
+            if (geCurve == null) return false;
             double angle = endParam - startParam;//弧度
             // A negative parameter span means the arc wraps past zero, so a full turn is added to
             // get the swept angle.
             if (angle < 0) angle += 2 * Math.PI;
-            int int_Num = (int)Math.Min(200, (int)(100 * angle / Math.PI / 2));//如果是圆的话 简单给个200个点
-            int_Num = (int)Math.Max(int_Num, 3);//最小不能低于3个点
+            int sampleCount = (int)Math.Min(200, (int)(100 * angle / Math.PI / 2));//如果是圆的话 简单给个200个点
+            sampleCount = (int)Math.Max(sampleCount, 3);//最小不能低于3个点
 
-            PointOnCurve3d[] pts = curve1.GetSamplePoints(int_Num);
+            PointOnCurve3d[] pts = geCurve.GetSamplePoints(sampleCount);
             if (pts.Length < 2) return false;
             double width = 0;
             if (curve is Circle circle)
@@ -656,7 +656,7 @@ namespace BelbeRio.ViewModel
                 for (int i = 0; i < pts.Length; i++)
                 {
                     Point3d pt = pts[i].Point;
-                    if (TransfromPoint(geoLocationData, ref pt))
+                    if (TransformPoint(geoLocationData, ref pt))
                     {
                         // Vertex i matches sample i because the loop returns at the first failure,
                         // which leaves no gaps in the indices.
@@ -837,7 +837,7 @@ namespace BelbeRio.ViewModel
                         if (ent is DBPoint point)
                         {
                             Point3d val = point.Position;
-                            if (TransfromPoint(geoLocationData, ref val))
+                            if (TransformPoint(geoLocationData, ref val))
                             {
                                 point.Position = val;
                             }
@@ -850,7 +850,7 @@ namespace BelbeRio.ViewModel
                         {
                             Point3d startpt = line.StartPoint;
                             Point3d endpt = line.EndPoint;
-                            if (TransfromPoint(geoLocationData, ref startpt) && TransfromPoint(geoLocationData, ref endpt))
+                            if (TransformPoint(geoLocationData, ref startpt) && TransformPoint(geoLocationData, ref endpt))
                             {
                                 ((Curve)line).StartPoint = startpt;
                                 ((Curve)line).EndPoint = endpt;
@@ -878,7 +878,7 @@ namespace BelbeRio.ViewModel
                             for (int i = 0; i < pl.NumberOfVertices; i++)
                             {
                                 Point3d point3d = pl.GetPoint3dAt(i);
-                                if (TransfromPoint(geoLocationData, ref point3d))
+                                if (TransformPoint(geoLocationData, ref point3d))
                                 {
                                     // Convert2d on a default plane drops Z, so lightweight
                                     // polyline vertices keep only X and Y after reprojection.
@@ -912,7 +912,7 @@ namespace BelbeRio.ViewModel
                                 var vertex2d = (Vertex2d)trans.GetObject(curId, OpenMode.ForWrite);
 
                                 Point3d pos = vertex2d.Position;
-                                if (TransfromPoint(geoLocationData, ref pos))
+                                if (TransformPoint(geoLocationData, ref pos))
                                 {
                                     vertex2d.Position = pos;
                                 }
@@ -932,7 +932,7 @@ namespace BelbeRio.ViewModel
                                 var vertex3d = (PolylineVertex3d)trans.GetObject(curId, OpenMode.ForWrite);
 
                                 Point3d pos = vertex3d.Position;
-                                if (TransfromPoint(geoLocationData, ref pos))
+                                if (TransformPoint(geoLocationData, ref pos))
                                 {
                                     vertex3d.Position = pos;
                                 }
@@ -948,28 +948,28 @@ namespace BelbeRio.ViewModel
                             // Arcs, circles, ellipses and splines cannot keep their exact shape
                             // after reprojection, so each is replaced with a sampled polyline and
                             // the original is erased.
-                            if (!TransfromAsPolyline(trans, geoLocationData, arc, btr))
+                            if (!TransformAsPolyline(trans, geoLocationData, arc, btr))
                             {
                                 result = false;
                             }
                         }
                         else if (ent is Circle circle)
                         {
-                            if (!TransfromAsPolyline(trans, geoLocationData, circle, btr))
+                            if (!TransformAsPolyline(trans, geoLocationData, circle, btr))
                             {
                                 result = false;
                             }
                         }
                         else if (ent is Ellipse ell)
                         {
-                            if (!TransfromAsPolyline(trans, geoLocationData, ell, btr))
+                            if (!TransformAsPolyline(trans, geoLocationData, ell, btr))
                             {
                                 result = false;
                             }
                         }
                         else if (ent is Spline spl)
                         {
-                            if (!TransfromAsPolyline(trans, geoLocationData, spl, btr))
+                            if (!TransformAsPolyline(trans, geoLocationData, spl, btr))
                             {
                                 result = false;
                             }
@@ -980,7 +980,7 @@ namespace BelbeRio.ViewModel
                             for (int i = 0; i < count; i++)
                             {
                                 Point3d point3d = leader.VertexAt(i);
-                                if (TransfromPoint(geoLocationData, ref point3d))
+                                if (TransformPoint(geoLocationData, ref point3d))
                                 {
                                     leader.SetVertexAt(i, point3d);
                                 }
@@ -995,7 +995,7 @@ namespace BelbeRio.ViewModel
                         {
                             Point3d point3d = ray.BasePoint;
                             Point3d pt2 = ray.SecondPoint;
-                            if (TransfromPoint(geoLocationData, ref point3d) && TransfromPoint(geoLocationData, ref pt2))
+                            if (TransformPoint(geoLocationData, ref point3d) && TransformPoint(geoLocationData, ref pt2))
                             {
                                 ray.BasePoint = point3d;
                                 ray.SecondPoint = pt2;
@@ -1009,7 +1009,7 @@ namespace BelbeRio.ViewModel
                         {
                             Point3d point3d = xLine.BasePoint;
                             Point3d pt2 = xLine.SecondPoint;
-                            if (TransfromPoint(geoLocationData, ref point3d) && TransfromPoint(geoLocationData, ref pt2))
+                            if (TransformPoint(geoLocationData, ref point3d) && TransformPoint(geoLocationData, ref pt2))
                             {
                                 xLine.BasePoint = point3d;
                                 xLine.SecondPoint = pt2;
@@ -1042,7 +1042,7 @@ namespace BelbeRio.ViewModel
                                 // 3-vertex mline ends up scaled by scale cubed.
                                 mline.Scale = mline.Scale * scale;
                                 Point3d point3d = mline.VertexAt(i);
-                                if (TransfromPoint(geoLocationData, ref point3d))
+                                if (TransformPoint(geoLocationData, ref point3d))
                                 {
                                     mline.MoveVertexAt(i, point3d);
                                 }
@@ -1058,7 +1058,7 @@ namespace BelbeRio.ViewModel
                             for (int i = 0; i < 4; i++)
                             {
                                 Point3d point3d = solid.GetPointAt((short)i);
-                                if (TransfromPoint(geoLocationData, ref point3d))
+                                if (TransformPoint(geoLocationData, ref point3d))
                                 {
                                     solid.SetPointAt((short)i, point3d);
                                 }
@@ -1074,7 +1074,7 @@ namespace BelbeRio.ViewModel
                             for (int i = 0; i < 4; i++)
                             {
                                 Point3d point3d = trace.GetPointAt((short)i);
-                                if (TransfromPoint(geoLocationData, ref point3d))
+                                if (TransformPoint(geoLocationData, ref point3d))
                                 {
                                     trace.SetPointAt((short)i, point3d);
                                 }
@@ -1194,7 +1194,7 @@ namespace BelbeRio.ViewModel
                 if (pointMax == pointMin)
                 {
                     Point3d pt = pointMax;
-                    if (TransfromPoint(geoLocationData, ref pt))
+                    if (TransformPoint(geoLocationData, ref pt))
                     {
                         Matrix3d moveMat = Matrix3d.Displacement(pt - pointMax);
                         ent.TransformBy(moveMat);
@@ -1209,7 +1209,7 @@ namespace BelbeRio.ViewModel
                 Point3d newMaxPt = pointMax;
                 Point3d newMinPt = pointMin;
 
-                if (TransfromPoint(geoLocationData, ref newMaxPt) && TransfromPoint(geoLocationData, ref newMinPt))
+                if (TransformPoint(geoLocationData, ref newMaxPt) && TransformPoint(geoLocationData, ref newMinPt))
                 {
                     Point3d ptNew = new Point3d((newMaxPt.X + newMinPt.X) / 2, (newMaxPt.Y + newMinPt.Y) / 2, 0);
                     Vector3d vecNew = newMaxPt - newMinPt;
@@ -1251,13 +1251,13 @@ namespace BelbeRio.ViewModel
         {
             string pattern = "[<>|\"]";
             if (Regex.IsMatch(val, pattern)) return false;
-            string dicpath = Path.GetDirectoryName(val);
-            if (!Directory.Exists(dicpath)) { return false; }
-            int a = val.LastIndexOf("\\") > val.LastIndexOf("/") ? val.LastIndexOf("\\") : val.LastIndexOf("/");
+            string directory = Path.GetDirectoryName(val);
+            if (!Directory.Exists(directory)) { return false; }
+            int separatorIndex = val.LastIndexOf("\\") > val.LastIndexOf("/") ? val.LastIndexOf("\\") : val.LastIndexOf("/");
             // A path with no separator, or one ending in a separator, has no file name and is
             // rejected.
-            if (a == -1 || val.Length - 1 == a) { return false; }
-            string name = val.Substring(a + 1, val.Length - a - 1);
+            if (separatorIndex == -1 || val.Length - 1 == separatorIndex) { return false; }
+            string name = val.Substring(separatorIndex + 1, val.Length - separatorIndex - 1);
             if (string.IsNullOrEmpty(name)) return false;
             pattern = "[/:*?\"<>|]";
             if (Regex.IsMatch(name, pattern)) return false;

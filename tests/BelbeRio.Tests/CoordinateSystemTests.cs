@@ -43,7 +43,7 @@ namespace BelbeRio.Tests
             Assert.Equal(-90, vm.InputLatitudeAndLongitude.Latitude);
             Assert.Equal(new double?[] { 10, 20, 30 }, new[] { vm.InputInsertPoint.X, vm.InputInsertPoint.Y, vm.InputInsertPoint.Z });
             Assert.Equal(45, vm.InputNorthAngle.Angle.Value, 6);
-            Assert.Equal("3857", vm.InputCoordiante.Code);
+            Assert.Equal("3857", vm.InputCoordinate.Code);
         }
 
         [Fact]
@@ -57,7 +57,7 @@ namespace BelbeRio.Tests
             Assert.Null(vm.InputLatitudeAndLongitude.Longitude);
             Assert.Equal(new double?[] { 0, 0, 0 }, new[] { vm.InputInsertPoint.X, vm.InputInsertPoint.Y, vm.InputInsertPoint.Z });
             Assert.Equal(90, vm.InputNorthAngle.Angle);
-            Assert.Equal("3857", vm.InputCoordiante.Code);
+            Assert.Equal("3857", vm.InputCoordinate.Code);
         }
 
         [Fact]
@@ -93,11 +93,11 @@ namespace BelbeRio.Tests
             OpenDrawing("Store.dwg");
             string wkt = "GEOGCS[\"First\",DATUM[\"D_WGS_1984\",SPHEROID[\"WGS_1984\",6378137,298.257223563]],PRIMEM[\"Greenwich\",0],UNIT[\"Degree\",0.0174532925199433]]";
 
-            ZwDatabaseHelper.SetCoordianteSystem(wkt, "First", "ZWGIS_CRS");
-            Assert.Equal(new List<string> { "First", wkt }, ZwDatabaseHelper.GetCoordianteSystem("ZWGIS_CRS"));
+            ZwDatabaseHelper.SetCoordinateSystem(wkt, "First", "ZWGIS_CRS");
+            Assert.Equal(new List<string> { "First", wkt }, ZwDatabaseHelper.GetCoordinateSystem("ZWGIS_CRS"));
 
-            ZwDatabaseHelper.SetCoordianteSystem("PROJCS[\"Second\"]", "Second", "ZWGIS_CRS");
-            Assert.Equal(new List<string> { "Second", "PROJCS[\"Second\"]" }, ZwDatabaseHelper.GetCoordianteSystem("ZWGIS_CRS"));
+            ZwDatabaseHelper.SetCoordinateSystem("PROJCS[\"Second\"]", "Second", "ZWGIS_CRS");
+            Assert.Equal(new List<string> { "Second", "PROJCS[\"Second\"]" }, ZwDatabaseHelper.GetCoordinateSystem("ZWGIS_CRS"));
         }
 
         [Fact]

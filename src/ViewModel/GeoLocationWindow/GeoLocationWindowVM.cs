@@ -23,7 +23,7 @@ namespace BelbeRio.ViewModel.GeoLocationWindow
         private LatitudeAndLongitude _inputLongitudeAndLatitude = new LatitudeAndLongitude();
         private InsertPoint _inputInsertPoint = new InsertPoint();
         private NorthAngle _inputNorthAngle = new NorthAngle();
-        private SelectedCoordinate _inputCoordiante = new SelectedCoordinate();
+        private SelectedCoordinate _inputCoordinate = new SelectedCoordinate();
 
         public GeoLocationWindowVM(string csId)
         {
@@ -37,7 +37,7 @@ namespace BelbeRio.ViewModel.GeoLocationWindow
             {
                 geoCoordinateSystem = GeoCoordinateSystem.Create("3857"); 
             }
-            InputCoordiante.InitCSDetail(geoCoordinateSystem);
+            InputCoordinate.InitCSDetail(geoCoordinateSystem);
 
             // Runs before the handlers are attached, so loading existing values does not recompute
             // IsOk here.
@@ -67,7 +67,7 @@ namespace BelbeRio.ViewModel.GeoLocationWindow
                     InputLatitudeAndLongitude.Latitude = db.Latitude;
                     // Clamps stored values so a drawing slightly outside range does not open with
                     // the inputs already invalid.
-                    InputLatitudeAndLongitude.ConverToInRange();
+                    InputLatitudeAndLongitude.ConvertToInRange();
 
                     InputInsertPoint.X = geoLocationData.DesignPoint.X;
                     InputInsertPoint.Y = geoLocationData.DesignPoint.Y;
@@ -92,7 +92,7 @@ namespace BelbeRio.ViewModel.GeoLocationWindow
 
         public NorthAngle InputNorthAngle { get { return _inputNorthAngle; } }
 
-        public SelectedCoordinate InputCoordiante { get { return _inputCoordiante; } }
+        public SelectedCoordinate InputCoordinate { get { return _inputCoordinate; } }
 
         #region Property
 
@@ -112,16 +112,16 @@ namespace BelbeRio.ViewModel.GeoLocationWindow
         {
             if (InputLatitudeAndLongitude.IsValidated)
             {
-                double longtitude = (double)InputLatitudeAndLongitude.Longitude;
+                double longitude = (double)InputLatitudeAndLongitude.Longitude;
                 double latitude = (double)InputLatitudeAndLongitude.Latitude;
 
-                VM_SetCoordinate vm_setCoordinate = new VM_SetCoordinate(longtitude, latitude);
+                VM_SetCoordinate vm_setCoordinate = new VM_SetCoordinate(longitude, latitude);
 
                 bool? bResult = vm_setCoordinate.ShowModalWindow();
                 if (bResult == true)
                 {
                     GeoCoordinateSystem geoCoordinateSystem = GeoCoordinateSystem.Create(vm_setCoordinate.CSDetail.Code);
-                    InputCoordiante.InitCSDetail(geoCoordinateSystem);
+                    InputCoordinate.InitCSDetail(geoCoordinateSystem);
                 }
             }
         }
@@ -323,7 +323,7 @@ namespace BelbeRio.ViewModel.GeoLocationWindow
         /// Clamps to the Range limits. For example, 181 becomes 180 and -95 becomes -90. Null
         /// values are left alone, because comparisons with null are false.
         /// </summary>
-        public void ConverToInRange()
+        public void ConvertToInRange()
         {
             if(Longitude>180)
             {
