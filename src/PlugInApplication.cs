@@ -75,9 +75,9 @@ namespace BelbeRio
         {
             ZwGeoServices.CreateMapContentPaletteSet();
 
-            if (ZwGeoServices.MapContentPaltetteSet != null)
+            if (ZwGeoServices.MapContentPaletteSet != null)
             {
-                ZwGeoServices.MapContentPaltetteSet.Visible = true;
+                ZwGeoServices.MapContentPaletteSet.Visible = true;
             }
         }
         /// <summary>
@@ -87,11 +87,11 @@ namespace BelbeRio
         {
             // If the panel does not exist, it is created first. If it is still null, the method
             // returns without rebuilding the layer list.
-            if (null == ZwGeoServices.MapContentPaltetteSet)
+            if (null == ZwGeoServices.MapContentPaletteSet)
             {
                 //显示地图内容面板
                 ZwGeoServices.CreateMapContentPaletteSet();
-                if (null == ZwGeoServices.MapContentPaltetteSet)
+                if (null == ZwGeoServices.MapContentPaletteSet)
                 {
                     return;
                 }
@@ -132,10 +132,10 @@ namespace BelbeRio
         public static void MapContentsClose()
         {
             //关闭地图内容面板
-            if (null != ZwGeoServices.MapContentPaltetteSet)
+            if (null != ZwGeoServices.MapContentPaletteSet)
             {
                 // As for the catalogue, the content state is reset only when the palette exists.
-                ZwGeoServices.MapContentPaltetteSet.Visible = false;
+                ZwGeoServices.MapContentPaletteSet.Visible = false;
                 //地图目录关闭的时候设置系统变量，通知C++,MapContent已关闭
                 ZwGeoCmdsUtilManaged.SetMCTTState(0);
             }

@@ -14,7 +14,7 @@ namespace BelbeRio
             get;
             private set;
         }
-        public static PaletteSet MapContentPaltetteSet
+        public static PaletteSet MapContentPaletteSet
         {
             get;
             private set;
@@ -38,14 +38,14 @@ namespace BelbeRio
                     // The panel's view is WPF, but a PaletteSet holds Windows Forms controls, so
                     // the view is wrapped in an ElementHost. The DataContext is a shared
                     // view-model instance, not a new one per panel.
-                    var _ObjectsPropertyPalette = new View.GISLinkManagePalette();
+                    var _Palette = new View.GISLinkManagePalette();
                     {
-                        _ObjectsPropertyPalette.DataContext = ViewModel.GISLinkManagePalette.GISLinkManagePaletteVM.Instance;
+                        _Palette.DataContext = ViewModel.GISLinkManagePalette.GISLinkManagePaletteVM.Instance;
                     }
                     var _ElementHost = new System.Windows.Forms.Integration.ElementHost()
                     {
                         AutoSize = true,
-                        Child = _ObjectsPropertyPalette
+                        Child = _Palette
                     };
                     MapCataloguePaletteSet.Add("host", _ElementHost);
 
@@ -83,33 +83,33 @@ namespace BelbeRio
         /// </summary>
         public static PaletteSet CreateMapContentPaletteSet()
         {
-            if (null == MapContentPaltetteSet)
+            if (null == MapContentPaletteSet)
             {
-                MapContentPaltetteSet = new PaletteSet(Properties.BelbeRioRes.IDS_GEOCONTENT_TITLE_LOCALNAME);
+                MapContentPaletteSet = new PaletteSet(Properties.BelbeRioRes.IDS_GEOCONTENT_TITLE_LOCALNAME);
                 {
-                    MapContentPaltetteSet.LightThemedIcon = Properties.BelbeRioRes.ZWRC_GEO_MAPCONTENTS_LIGHT;
-                    MapContentPaltetteSet.LargeLightThemedIcon = Properties.BelbeRioRes.ZWRC_GEO_MAPCONTENTS_LIGHT;
-                    MapContentPaltetteSet.DarkThemedIcon = Properties.BelbeRioRes.ZWRC_GEO_MAPCONTENTS;
-                    MapContentPaltetteSet.LargeDarkThemedIcon = Properties.BelbeRioRes.ZWRC_GEO_MAPCONTENTS;
+                    MapContentPaletteSet.LightThemedIcon = Properties.BelbeRioRes.ZWRC_GEO_MAPCONTENTS_LIGHT;
+                    MapContentPaletteSet.LargeLightThemedIcon = Properties.BelbeRioRes.ZWRC_GEO_MAPCONTENTS_LIGHT;
+                    MapContentPaletteSet.DarkThemedIcon = Properties.BelbeRioRes.ZWRC_GEO_MAPCONTENTS;
+                    MapContentPaletteSet.LargeDarkThemedIcon = Properties.BelbeRioRes.ZWRC_GEO_MAPCONTENTS;
 
-                    var _ObjectsPropertyPalette = new View.GISContentManagePalette();
+                    var _Palette = new View.GISContentManagePalette();
                     {
-                        _ObjectsPropertyPalette.DataContext = ViewModel.GISContentManagePalette.GISContentManagePaletteVM.Instrance;
+                        _Palette.DataContext = ViewModel.GISContentManagePalette.GISContentManagePaletteVM.Instance;
                     }
                     var _ElementHost = new System.Windows.Forms.Integration.ElementHost()
                     {
                         AutoSize = true,
-                        Child = _ObjectsPropertyPalette
+                        Child = _Palette
                     };
-                    MapContentPaltetteSet.Add("host", _ElementHost);
+                    MapContentPaletteSet.Add("host", _ElementHost);
 
-                    MapContentPaltetteSet.Dock = DockSides.Top;
+                    MapContentPaletteSet.Dock = DockSides.Top;
 
-                    MapContentPaltetteSet.MinimumSize = new System.Drawing.Size(150, 200);
+                    MapContentPaletteSet.MinimumSize = new System.Drawing.Size(150, 200);
 
                     // As with the catalogue panel, only Hide and Show change the reported state: 0
                     // for hidden and 1 for shown.
-                    MapContentPaltetteSet.StateChanged += new PaletteSetStateEventHandler
+                    MapContentPaletteSet.StateChanged += new PaletteSetStateEventHandler
                     (
                         (obj, sender) =>
                         {
@@ -128,7 +128,7 @@ namespace BelbeRio
                     );
                 }
             }
-            return MapContentPaltetteSet;
+            return MapContentPaletteSet;
         }
 
         /// <summary>
@@ -150,10 +150,10 @@ namespace BelbeRio
         /// </summary>
         public static IntPtr GetMapContentsPaletteSetWnd()
         {
-            if (null != MapContentPaltetteSet)
+            if (null != MapContentPaletteSet)
             {
                 //和ui通信的方式
-                return MapContentPaltetteSet.Handle;
+                return MapContentPaletteSet.Handle;
             }
             return IntPtr.Zero;
         }

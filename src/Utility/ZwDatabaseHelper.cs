@@ -157,8 +157,8 @@ namespace BelbeRio.Utility
                                                 curValue = val[i];
                                                 // Handles are stored as hex text, so "1A3" parses to
                                                 // 419.
-                                                Handle cFistHanlde = new Handle(long.Parse((string)curValue.Value, System.Globalization.NumberStyles.AllowHexSpecifier));
-                                                cHandleList.Add(cFistHanlde);
+                                                Handle cFirstHandle = new Handle(long.Parse((string)curValue.Value, System.Globalization.NumberStyles.AllowHexSpecifier));
+                                                cHandleList.Add(cFirstHandle);
                                             }
 
                                             // Looks ahead without consuming, so a following "FID"
@@ -169,8 +169,8 @@ namespace BelbeRio.Utility
                                                 if (300 == curValue.TypeCode && "FID" != (string)curValue.Value)
                                                 {
                                                     i++;
-                                                    Handle cSecondHanlde = new Handle(long.Parse((string)curValue.Value, System.Globalization.NumberStyles.AllowHexSpecifier));
-                                                    cHandleList.Add(cSecondHanlde);
+                                                    Handle cSecondHandle = new Handle(long.Parse((string)curValue.Value, System.Globalization.NumberStyles.AllowHexSpecifier));
+                                                    cHandleList.Add(cSecondHandle);
                                                 }
                                             }
 
@@ -208,7 +208,7 @@ namespace BelbeRio.Utility
             using (Transaction pTrans = db.TransactionManager.StartTransaction())
             {
                 BlockTableRecord pModelSpace = pTrans.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(db), OpenMode.ForRead) as BlockTableRecord;
-                SortedDictionary<long, List<ObjectId>> tempFidToObejectMap = new SortedDictionary<long, List<ObjectId>>();
+                SortedDictionary<long, List<ObjectId>> tempFidToObjectMap = new SortedDictionary<long, List<ObjectId>>();
                 // The layer's entities in model-space order; each FID scans them from the start, so
                 // FIDs need not come in drawing order and a range holds only the layer's entities.
                 List<ObjectId> layerIds = new List<ObjectId>();
@@ -258,13 +258,13 @@ namespace BelbeRio.Utility
 
                             if (cObjectIdList.Any())
                             {
-                                tempFidToObejectMap.Add(kv.Key, cObjectIdList);
+                                tempFidToObjectMap.Add(kv.Key, cObjectIdList);
                             }
                             break;
                         }
                     }
                 }
-                FidToObjectIdMap = tempFidToObejectMap;
+                FidToObjectIdMap = tempFidToObjectMap;
             }
 
 

@@ -44,10 +44,10 @@ namespace BelbeRio.View
             colorTheme.Source = new Uri(ColorTheme.GetColorThemePath());
             // Replaces the last merged dictionary, which the XAML declares as the theme. A
             // dictionary added after it would be replaced instead.
-            var tmpLeg = Resources.MergedDictionaries.Count - 1;
-            if (tmpLeg >= 0)
+            var lastIndex = Resources.MergedDictionaries.Count - 1;
+            if (lastIndex >= 0)
             {
-                Resources.MergedDictionaries[tmpLeg] = colorTheme;
+                Resources.MergedDictionaries[lastIndex] = colorTheme;
             }
         }
         private void ColorThemeChangeHandle(object sender, SystemVariableChangedEventArgs e)

@@ -47,10 +47,10 @@ namespace BelbeRio.View
         {
             ResourceDictionary colorTheme = new ResourceDictionary();
             colorTheme.Source = new Uri(ColorTheme.GetColorThemePath());
-            var tmpLeg = Resources.MergedDictionaries.Count - 1;
-            if (tmpLeg >= 0)
+            var lastIndex = Resources.MergedDictionaries.Count - 1;
+            if (lastIndex >= 0)
             {
-                Resources.MergedDictionaries[tmpLeg] = colorTheme;
+                Resources.MergedDictionaries[lastIndex] = colorTheme;
             }
         }
         private void ColorThemeChangeHandle(object sender, SystemVariableChangedEventArgs e)

@@ -14,7 +14,7 @@ namespace BelbeRio.ViewModel
         #region ServicesType
         /// <summary>
         /// Static, so a new connection starts with the service type last chosen in any dialog of
-        /// this kind; updateExapmleUrlList keeps it current.
+        /// this kind; updateExampleUrlList keeps it current.
         /// </summary>
         private static IServicesType DefaultServicesType = ServicesTypeEnum.WMTS;
         private static IList<IServicesType> servicesTypeList = new List<IServicesType>()
@@ -48,15 +48,15 @@ namespace BelbeRio.ViewModel
                 _customServicesInfo.ServiceType = DefaultServicesType;
             }
             // Raised once up front so the example and version lists match the initial type.
-            updateExapmleUrlList();
-            ServicesTypeChangedCommand = new RelayCommand(updateExapmleUrlList);
+            updateExampleUrlList();
+            ServicesTypeChangedCommand = new RelayCommand(updateExampleUrlList);
             OkCommand = new RelayCommand(okClicked);
         }
         private bool _isCreate { get; }
         public string WindowTitle { get; }
         public IList<IServicesType> ServicesTypeList { get => servicesTypeList; }
         /// <summary>
-        /// Computed from the service type, so it raises no change of its own; updateExapmleUrlList
+        /// Computed from the service type, so it raises no change of its own; updateExampleUrlList
         /// raises it.
         /// </summary>
         public IList<string> ServicesVersionTypeList { get => CustomServicesInfo.ServiceType.GetVersionList(); }
@@ -77,15 +77,15 @@ namespace BelbeRio.ViewModel
         /// </summary>
         private void okClicked()
         {
-            char unsopportChar = ' ';
+            char unsupportChar = ' ';
             if (!CustomServicesInfo.IsUrlValid())
             {
                 WindowManager.ErrorMessageWindow(Properties.BelbeRioRes.IDS_CUSTOMSERVICES_INVALID_URL_LOCALNAME);
             }
-            else if (CustomServicesInfo.CustomName == null || CustomServicesInfo.CustomName.Length < 1 || CustomServicesInfo.CustomName.Length > 255 || UnSupportChar.HasUnsopportChar(CustomServicesInfo.CustomName, ref unsopportChar))
+            else if (CustomServicesInfo.CustomName == null || CustomServicesInfo.CustomName.Length < 1 || CustomServicesInfo.CustomName.Length > 255 || UnSupportChar.HasUnsupportChar(CustomServicesInfo.CustomName, ref unsupportChar))
             {
-                string unsopportCharStr = UnSupportChar.GetUnsupportCharString();
-                WindowManager.ErrorMessageWindow($"{Properties.BelbeRioRes.IDS_CUSTOMSERVICES_UNSUPPORT_CHAR_LOCALNAME}{unsopportCharStr}");
+                string unsupportCharStr = UnSupportChar.GetUnsupportCharString();
+                WindowManager.ErrorMessageWindow($"{Properties.BelbeRioRes.IDS_CUSTOMSERVICES_UNSUPPORT_CHAR_LOCALNAME}{unsupportCharStr}");
 
             }
             else if (!isOriginalName(CustomServicesInfo.CustomName) && MapLayerInfo.IsNameExists(CustomServicesInfo.CustomName))
@@ -97,7 +97,7 @@ namespace BelbeRio.ViewModel
                 Messenger.Default.Send<string, View.CreateConnectionWindow>("closeOk");
             }
         }
-        private void updateExapmleUrlList()
+        private void updateExampleUrlList()
         {
             this.RaisePropertyChanged("ExampleUrlList");
             this.RaisePropertyChanged("ServicesVersionTypeList");

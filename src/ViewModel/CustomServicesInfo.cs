@@ -28,7 +28,7 @@ namespace BelbeRio.ViewModel
             ServicesVersion = saveData.Version;
             ServicesUrl = saveData.Url;
             CustomName = saveData.Name;
-            UserNmae = saveData.UserName;
+            UserName = saveData.UserName;
             Password = saveData.Password;
         }
 
@@ -55,7 +55,7 @@ namespace BelbeRio.ViewModel
             }
 
             saveData = new CustomServicesSaveData(CustomName, url.AbsoluteUri, ServiceType.GetName(), ServicesVersion) ;
-            saveData.UserName = UserNmae;
+            saveData.UserName = UserName;
             saveData.Password = Password;
 
             return true;
@@ -109,7 +109,7 @@ namespace BelbeRio.ViewModel
             set => Set(ref _customName, value); 
         }
 
-        public string UserNmae 
+        public string UserName 
         { 
             get => _userName; 
             set => Set(ref _userName, value); 

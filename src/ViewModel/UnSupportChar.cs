@@ -23,7 +23,7 @@ namespace BelbeRio.ViewModel
         /// Reports the first forbidden character in customName through the ref argument. The ref
         /// value is left unchanged when the method returns false. customName must not be null.
         /// </summary>
-        public static bool HasUnsopportChar(string customName, ref char unSupportChar)
+        public static bool HasUnsupportChar(string customName, ref char unSupportChar)
         {    
             int len = customName.Length;
             for (int i = 0; i < len; i++)

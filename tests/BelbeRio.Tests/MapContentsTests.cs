@@ -17,7 +17,7 @@ namespace BelbeRio.Tests
     {
         private readonly CapabilitiesServer _server;
         private readonly TextWriter _console = Console.Out;
-        private readonly GISContentManagePaletteVM _palette = GISContentManagePaletteVM.Instrance;
+        private readonly GISContentManagePaletteVM _palette = GISContentManagePaletteVM.Instance;
 
         public MapContentsTests()
         {
@@ -134,7 +134,7 @@ namespace BelbeRio.Tests
             List<ZwOWSManagedLayerData> layers = ImportServiceLayers();
             StringWriter output = CaptureConsole();
 
-            _palette.AreaCpatureCommand.Execute(Info(layers[0]));
+            _palette.AreaCaptureCommand.Execute(Info(layers[0]));
 
             Assert.Contains("GEOMAPIMAGE\nRivers\n", output.ToString());
         }
@@ -146,9 +146,9 @@ namespace BelbeRio.Tests
             ZwOWSManagedMapData.SetLayerShowStatus(layers[1], false);
             StringWriter output = CaptureConsole();
 
-            EndsInMessageBox(() => _palette.AreaCpatureCommand.Execute(Info(layers[1])));
+            EndsInMessageBox(() => _palette.AreaCaptureCommand.Execute(Info(layers[1])));
             SetViewDirection(new Vector3d(1, 1, 1));
-            EndsInMessageBox(() => _palette.AreaCpatureCommand.Execute(Info(layers[0])));
+            EndsInMessageBox(() => _palette.AreaCaptureCommand.Execute(Info(layers[0])));
 
             Assert.DoesNotContain("GEOMAPIMAGE", output.ToString());
         }
@@ -179,7 +179,7 @@ namespace BelbeRio.Tests
 
             EndsInMessageBox(() => _palette.RemoveCommand.Execute(info));
             EndsInMessageBox(() => _palette.ZoomToCommand.Execute(info));
-            EndsInMessageBox(() => _palette.AreaCpatureCommand.Execute(info));
+            EndsInMessageBox(() => _palette.AreaCaptureCommand.Execute(info));
             EndsInMessageBox(() => info.Visibility = false);
             EndsInMessageBox(() => info.IsDynamic = true);
 

@@ -84,7 +84,7 @@ namespace BelbeRio.Model.DataPersistence
             return ResourceFilePath.GetResourceFilePath() + jsonFileName;
         }
 
-        static bool wiretFile(IList<CustomServicesSaveData> saveDataList)
+        static bool writeFile(IList<CustomServicesSaveData> saveDataList)
         {
             try
             {
@@ -109,7 +109,7 @@ namespace BelbeRio.Model.DataPersistence
                 return PersistentKey.InValidSaveKey();
             }
             savedServicesList.Add(servicesSaveData);
-            if (false == wiretFile(savedServicesList))
+            if (false == writeFile(savedServicesList))
             {
                 return PersistentKey.InValidSaveKey();//保存失败
             }
@@ -136,7 +136,7 @@ namespace BelbeRio.Model.DataPersistence
             }
             //修改键值
             persistentKey = saveData.DataSaveKey;
-            return wiretFile(savedServicesList);
+            return writeFile(savedServicesList);
         }
 
         /// <summary>
@@ -159,7 +159,7 @@ namespace BelbeRio.Model.DataPersistence
                 }
             }
             savedServicesList.Remove(tmp);
-            return wiretFile(savedServicesList);
+            return writeFile(savedServicesList);
         }
 
         static public bool RemoveAll()
@@ -170,7 +170,7 @@ namespace BelbeRio.Model.DataPersistence
             }
             //删除
             savedServicesList.Clear();
-            return wiretFile(savedServicesList);
+            return writeFile(savedServicesList);
         }
 
         /// <summary>
@@ -213,7 +213,7 @@ namespace BelbeRio.Model.DataPersistence
 
                 string jsonStr = null;
 
-                EncryptConfig.decryptAndPrintContent(getFilePath(), ref jsonStr);
+                EncryptConfig.decryptAndReadContent(getFilePath(), ref jsonStr);
 
 
                 //封装

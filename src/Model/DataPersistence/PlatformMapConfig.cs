@@ -57,7 +57,7 @@ namespace BelbeRio.Model.DataPersistence
         /// Puts the decrypted text into fileContent. Throws if the file is missing or cannot be
         /// decrypted with this key and IV.
         /// </summary>
-        public static void decryptAndPrintContent(string inputFilePath, ref string fileContent)
+        public static void decryptAndReadContent(string inputFilePath, ref string fileContent)
         {
             // 你的密钥和初始化向量  
             byte[] key = System.Text.Encoding.UTF8.GetBytes(EncryptKey);
@@ -117,7 +117,7 @@ namespace BelbeRio.Model.DataPersistence
                 //解密
                 string jsonStr = null;
 
-                EncryptConfig.decryptAndPrintContent(resPath, ref jsonStr);
+                EncryptConfig.decryptAndReadContent(resPath, ref jsonStr);
 
                 //封装
                 retCfgContent = JsonConvert.DeserializeObject<PlatformMapConfigContent>(jsonStr);

@@ -15,10 +15,9 @@ namespace BelbeRio.Utility.Converters
         object IValueConverter.Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
                         
-            if (value is Enum testEnum)
+            if (value is Enum enumValue)
             {
-                string testString = GetEnumDescription(testEnum);
-                return testString;
+                return GetEnumDescription(enumValue);
             }
             else
             {
@@ -34,9 +33,9 @@ namespace BelbeRio.Utility.Converters
         private string GetEnumDescription(Enum enumObj)
         {
             // For a flags combination or an undefined value, the ToString name has no field, so
-            // testField is null and the next line throws.
-            FieldInfo testField = enumObj.GetType().GetField(enumObj.ToString());//获取FieldInfo对象
-            object[] attributes = testField.GetCustomAttributes(typeof(DescriptionAttribute), false);
+            // field is null and the next line throws.
+            FieldInfo field = enumObj.GetType().GetField(enumObj.ToString());//获取FieldInfo对象
+            object[] attributes = field.GetCustomAttributes(typeof(DescriptionAttribute), false);
             //返回所有的Attribute，有可能会有多个。
             if (attributes.Length == 0)　　//不存在的情况下
             {

@@ -13,7 +13,7 @@ namespace BelbeRio.Utility.Converters
     {
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            var lenght = (double)values[0];
+            var length = (double)values[0];
             TreeViewItem item = values[2] as TreeViewItem;
             ItemsControl itemsControl = ItemsControl.ItemsControlFromItemContainer(item);
 

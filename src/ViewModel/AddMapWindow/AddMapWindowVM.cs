@@ -98,11 +98,11 @@ namespace BelbeRio.ViewModel.AddMapWindow
                 //刷新界面
                 if (null != layer)
                 {
-                    string errInfo = null;
-                    // The CRS that GetMapExtents gives through errInfo is shown as the coordinate
+                    string crs = null;
+                    // The CRS that GetMapExtents gives through crs is shown as the coordinate
                     // text.
-                    this.Extent = (Extents3d)layer.GetMapExtents(out errInfo);
-                    this.CoordinateText = errInfo;
+                    this.Extent = (Extents3d)layer.GetMapExtents(out crs);
+                    this.CoordinateText = crs;
                     
                     SetLoadComplete();
                 }
@@ -277,15 +277,15 @@ namespace BelbeRio.ViewModel.AddMapWindow
                 thisBitmap.Save(ms, ImageFormat.Bmp);
                 thisBitmap.Dispose();
                 ms.Position = 0;
-                BitmapImage obitmap = new BitmapImage();
-                obitmap.BeginInit();
-                obitmap.StreamSource = ms;
+                BitmapImage bitmapImage = new BitmapImage();
+                bitmapImage.BeginInit();
+                bitmapImage.StreamSource = ms;
                 // OnLoad decodes the whole stream during EndInit, so the image stays valid after
                 // the using block disposes the MemoryStream.
-                obitmap.CacheOption = BitmapCacheOption.OnLoad;
-                obitmap.EndInit();
+                bitmapImage.CacheOption = BitmapCacheOption.OnLoad;
+                bitmapImage.EndInit();
 
-                return obitmap;
+                return bitmapImage;
             }
         }
 

@@ -23,17 +23,17 @@ namespace BelbeRio.ViewModel.GISContentManagePalette
         private GISContentManagePaletteVM()
         {
             RemoveCommand = new RelayCommand<ImportedLayerInfo>(remove);
-            AreaCpatureCommand = new RelayCommand<ImportedLayerInfo>(capture);
+            AreaCaptureCommand = new RelayCommand<ImportedLayerInfo>(capture);
             ZoomToCommand = new RelayCommand<ImportedLayerInfo>(zoomTo);
         }
 
-        public static GISContentManagePaletteVM Instrance = new GISContentManagePaletteVM();
+        public static GISContentManagePaletteVM Instance = new GISContentManagePaletteVM();
 
         public ObservableCollection<ImportedLayerInfo> ImportedLayerList { get { return ImportedLayers.CurrDocLayerInfoList; } }
         
         public RelayCommand<ImportedLayerInfo> RemoveCommand { get; }
 
-        public RelayCommand<ImportedLayerInfo> AreaCpatureCommand { get; }
+        public RelayCommand<ImportedLayerInfo> AreaCaptureCommand { get; }
 
         public RelayCommand<ImportedLayerInfo> ZoomToCommand { get; }
         

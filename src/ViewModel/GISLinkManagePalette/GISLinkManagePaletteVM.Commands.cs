@@ -32,10 +32,10 @@ namespace BelbeRio.ViewModel.GISLinkManagePalette
             ImportCommand = new RelayCommand<Object>(import);
             AddCustomServicesCommand = new RelayCommand(() => addCustomServices());
             RemoveCommand = new RelayCommand<LayerTreeRoot>(remove);
-            ReflushCommand = new RelayCommand<LayerTreeRoot>(reflush);
+            RefreshCommand = new RelayCommand<LayerTreeRoot>(refresh);
             EditCommand = new RelayCommand<LayerTreeRoot>(edit);
             ClearAllCommand = new RelayCommand(clearAll);
-            ReflushAllCommand = new RelayCommand(reflushAll);
+            RefreshAllCommand = new RelayCommand(refreshAll);
             DetailMinMaxCommand = new RelayCommand(detailMinMax);
 
             // Must run before any background load posts results back to the UI thread.
@@ -84,7 +84,7 @@ namespace BelbeRio.ViewModel.GISLinkManagePalette
                     RaisePropertyChanged("EnableImported");
                 }
                 // The refresh raises LayerMetadataInfoList, which the details panel binds to.
-                RealFreshFormFieldList();
+                RefreshLayerMetadataInfoList();
             }
         }
 
@@ -108,13 +108,13 @@ namespace BelbeRio.ViewModel.GISLinkManagePalette
 
         public RelayCommand<LayerTreeRoot> RemoveCommand { get; }
 
-        public RelayCommand<LayerTreeRoot> ReflushCommand { get; }
+        public RelayCommand<LayerTreeRoot> RefreshCommand { get; }
 
         public RelayCommand<LayerTreeRoot> EditCommand { get; }
 
         public RelayCommand ClearAllCommand { get; }
 
-        public RelayCommand ReflushAllCommand { get; }
+        public RelayCommand RefreshAllCommand { get; }
 
         public RelayCommand DetailMinMaxCommand { get; }
 
@@ -123,11 +123,11 @@ namespace BelbeRio.ViewModel.GISLinkManagePalette
             DetailShow = !DetailShow;
         }
 
-        private void reflushAll()
+        private void refreshAll()
         {
             foreach (LayerTreeRoot item in MapLayerInfo.LayerTreeNodeList)
             {
-                reflush(item);
+                refresh(item);
             }
         }
 
@@ -216,7 +216,7 @@ namespace BelbeRio.ViewModel.GISLinkManagePalette
         /// <summary>
         /// Fire-and-forget. An entry that can no longer be read is skipped without any message.
         /// </summary>
-        private void reflush(LayerTreeRoot layer)
+        private void refresh(LayerTreeRoot layer)
         {
             Task.Run(() => 
             {

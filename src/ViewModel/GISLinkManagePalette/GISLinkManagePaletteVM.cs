@@ -65,7 +65,7 @@ namespace BelbeRio.ViewModel.GISLinkManagePalette
         /// 在数据有效时刷新InfoPanel
         /// 其实就是更新了数据上下文，这个上下文更新后，绑定了上下文的字段自动变化了
         /// </summary>
-        private void RealFreshFormFieldList()
+        private void RefreshLayerMetadataInfoList()
         {
             // A null selection clears the details panel.
             if (null != _selectedLayer)
