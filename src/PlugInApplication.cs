@@ -200,16 +200,16 @@ namespace BelbeRio
                 var re = new GeoGraphicLocationArg();
                 var insertPoint = vMGeoLocationWindow.InputInsertPoint;
                 re.InsertPointInScreen = insertPoint.SelectInTheScreen;
-                re.InsertPointX = (double)insertPoint.X.Value;
-                re.InsertPointY = (double)insertPoint.Y.Value;
-                re.InsertPointZ = (double)insertPoint.Z.Value;
+                re.InsertPointX = insertPoint.X.Value;
+                re.InsertPointY = insertPoint.Y.Value;
+                re.InsertPointZ = insertPoint.Z.Value;
 
                 var northAngle = vMGeoLocationWindow.InputNorthAngle;
                 re.NorthAngelInScreen = northAngle.SelectInTheScreen;
-                re.NorthAngle = (double)northAngle.Angle.Value;
+                re.NorthAngle = northAngle.Angle.Value;
 
-                re.Longitude = (double)vMGeoLocationWindow.InputLatitudeAndLongitude.Longitude.Value;
-                re.Latitude = (double)vMGeoLocationWindow.InputLatitudeAndLongitude.Latitude.Value;
+                re.Longitude = vMGeoLocationWindow.InputLatitudeAndLongitude.Longitude.Value;
+                re.Latitude = vMGeoLocationWindow.InputLatitudeAndLongitude.Latitude.Value;
 
                 // The coordinate system chosen in the dialog, which may differ from the one it was
                 // opened with.

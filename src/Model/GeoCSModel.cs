@@ -46,8 +46,7 @@ namespace BelbeRio.Model
             match = Regex.Match(wkt, reg);
             if (match.Success)
             {
-                string datum = match.Value.Replace("DATUM[", "").Replace("\"", "").Trim(',');
-                Datum = datum;
+                Datum = match.Value.Replace("DATUM[", "").Replace("\"", "").Trim(',');
             }
 
             // Captures the name and the numbers that follow it. For example,

@@ -11,8 +11,7 @@ namespace BelbeRio.Model
         /// </summary>
         public static string GetResourceFilePath()
         {
-            string path = ZwGeoConfigFileManaged.GetConfigFileDir();
-            return path;
+            return ZwGeoConfigFileManaged.GetConfigFileDir();
         }
     }
 }

@@ -48,7 +48,7 @@ namespace BelbeRio.Utility
                 List<ValidationResult> _Result = new List<ValidationResult>();
                 // columnName must name a public property of the runtime type. Otherwise
                 // GetProperty returns null and GetValue throws.
-                bool _IsValid = Validator.TryValidateProperty(this.GetType().GetProperty(columnName).GetValue(this, null), _Context, _Result);
+                Validator.TryValidateProperty(this.GetType().GetProperty(columnName).GetValue(this, null), _Context, _Result);
                 if (_Result.Count > 0)
                 {
                     // Each failed attribute adds one line. Two failures give two lines joined by

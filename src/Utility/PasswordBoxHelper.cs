@@ -64,7 +64,7 @@ namespace BelbeRio.Utility
 
             // While the change comes from the box itself, the box already holds this value and is
             // not rewritten.
-            if (!(bool)GetIsUpdating(passwordBox))
+            if (!GetIsUpdating(passwordBox))
             {
                 passwordBox.Password = (string)e.NewValue;
             }

@@ -227,7 +227,7 @@ namespace BelbeRio.Utility
                     var idsEnumerator = layerIds.GetEnumerator();
                     while (idsEnumerator.MoveNext())
                     {
-                        ObjectId cId = (ObjectId)idsEnumerator.Current;
+                        ObjectId cId = idsEnumerator.Current;
                         if (cId.Handle == curHandle)
                         {
                             cObjectIdList.Add(cId);
@@ -239,7 +239,7 @@ namespace BelbeRio.Utility
                                 Handle secondHandle = cHandleList[1];
                                 while (idsEnumerator.MoveNext())
                                 {
-                                    cId = (ObjectId)idsEnumerator.Current;
+                                    cId = idsEnumerator.Current;
                                     if (cId.Handle.Value <= secondHandle.Value)
                                     {
                                         cObjectIdList.Add(cId);

@@ -329,7 +329,7 @@ namespace BelbeRio.ViewModel
         {
             get {
                 string crs = null;
-                ZwSoft.ZwCAD.DatabaseServices.Extents3d extents = (ZwSoft.ZwCAD.DatabaseServices.Extents3d)_layer.GetMapExtents(out crs);
+                ZwSoft.ZwCAD.DatabaseServices.Extents3d extents = _layer.GetMapExtents(out crs);
                 // The extents are formatted as "minX,minY,maxX,maxY" with the invariant culture's
                 // number format, so the commas only separate the values.
                 return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0},{1},{2},{3}", extents.MinPoint.X, extents.MinPoint.Y, extents.MaxPoint.X,  extents.MaxPoint.Y);

@@ -348,7 +348,7 @@ namespace BelbeRio.ViewModel
             }
             // With no system chosen the dialog result is false. In selection mode (IsSelectCS) the
             // drawing is never written; the caller reads CurrentCSInfo instead.
-            window.DialogResult = CurrentCSInfo != null ? true : false;
+            window.DialogResult = CurrentCSInfo != null;
             Close();
         }
 
@@ -688,7 +688,7 @@ namespace BelbeRio.ViewModel
             // parameter.
             if (csinfo.Type == GeoCSType.Projected)
             {
-                CSDetail.ProjectionParas = new ObservableCollection<GeoProjectionParameter>(csinfo.GetProjectionParameters(true)); ;
+                CSDetail.ProjectionParas = new ObservableCollection<GeoProjectionParameter>(csinfo.GetProjectionParameters(true));
                 if (CSDetail.ProjectionParas.Count > 0)
                 {
                     CSDetail.IsProjection = true;

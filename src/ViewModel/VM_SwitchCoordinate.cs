@@ -339,7 +339,7 @@ namespace BelbeRio.ViewModel
                 var geoLocationDataId = GeoLocationData.GetGeoLocationObjId(geoDb);
                 if (!geoLocationDataId.IsNull)
                 {
-                    geoLocationData = (GeoLocationData)tran.GetObject(geoLocationDataId, OpenMode.ForRead) as GeoLocationData;
+                    geoLocationData = (GeoLocationData)tran.GetObject(geoLocationDataId, OpenMode.ForRead);
                     string def = geoLocationData.CoordinateSystem;
                     GeoCoordinateSystem gcs = GeoCoordinateSystem.Create(def);
                     if (gcs != null)
@@ -435,11 +435,11 @@ namespace BelbeRio.ViewModel
                 Vector3d vec0 = ptMax - ptMin;
                 // Subtracting the Z component leaves only the XY diagonal, so elevation
                 // differences do not change the ratio.
-                vec0 = vec0 - (new Point3d(0, 0, vec0.Z) - new Point3d(0, 0, 0));
+                vec0 = vec0 - (new Point3d(0, 0, vec0.Z) - Point3d.Origin);
                 TransformPoint(geoLocationData, ref ptMax);
                 TransformPoint(geoLocationData, ref ptMin);
                 Vector3d vec1 = ptMax - ptMin;
-                vec1 = vec1 - (new Point3d(0, 0, vec1.Z) - new Point3d(0, 0, 0));
+                vec1 = vec1 - (new Point3d(0, 0, vec1.Z) - Point3d.Origin);
                 result = vec1.Length / vec0.Length;
             }
             catch (Exception ex)
@@ -561,12 +561,10 @@ namespace BelbeRio.ViewModel
         /// </summary>
         public bool TransformPoint(GeoLocationData geoLocationData, ref Point3d pt)
         {
-            bool res = false;
             if (geoLocationData == null || geoTransformer == null)
                 return false;
             try
             {
-                var ptold = pt.ToString();
                 pt = geoLocationData.TransformToLonLatAlt(pt);
                 pt = geoTransformer.transformPoint(pt);
                 return true;
@@ -629,8 +627,8 @@ namespace BelbeRio.ViewModel
             // A negative parameter span means the arc wraps past zero, so a full turn is added to
             // get the swept angle.
             if (angle < 0) angle += 2 * Math.PI;
-            int sampleCount = (int)Math.Min(200, (int)(100 * angle / Math.PI / 2));//如果是圆的话 简单给个200个点
-            sampleCount = (int)Math.Max(sampleCount, 3);//最小不能低于3个点
+            int sampleCount = Math.Min(200, (int)(100 * angle / Math.PI / 2));//如果是圆的话 简单给个200个点
+            sampleCount = Math.Max(sampleCount, 3);//最小不能低于3个点
 
             PointOnCurve3d[] pts = geCurve.GetSamplePoints(sampleCount);
             if (pts.Length < 2) return false;
@@ -852,8 +850,8 @@ namespace BelbeRio.ViewModel
                             Point3d endpt = line.EndPoint;
                             if (TransformPoint(geoLocationData, ref startpt) && TransformPoint(geoLocationData, ref endpt))
                             {
-                                ((Curve)line).StartPoint = startpt;
-                                ((Curve)line).EndPoint = endpt;
+                                line.StartPoint = startpt;
+                                line.EndPoint = endpt;
                             }
                             else
                             {
@@ -1204,7 +1202,7 @@ namespace BelbeRio.ViewModel
 
                 Point3d basPt = new Point3d((pointMax.X + pointMin.X) / 2, (pointMax.Y + pointMin.Y) / 2, 0);
                 Vector3d vec0 = pointMax - pointMin;
-                vec0 = vec0 - (new Point3d(0, 0, vec0.Z) - new Point3d(0, 0, 0));
+                vec0 = vec0 - (new Point3d(0, 0, vec0.Z) - Point3d.Origin);
 
                 Point3d newMaxPt = pointMax;
                 Point3d newMinPt = pointMin;
@@ -1213,7 +1211,7 @@ namespace BelbeRio.ViewModel
                 {
                     Point3d ptNew = new Point3d((newMaxPt.X + newMinPt.X) / 2, (newMaxPt.Y + newMinPt.Y) / 2, 0);
                     Vector3d vecNew = newMaxPt - newMinPt;
-                    vecNew = vecNew - (new Point3d(0, 0, vecNew.Z) - new Point3d(0, 0, 0));
+                    vecNew = vecNew - (new Point3d(0, 0, vecNew.Z) - Point3d.Origin);
 
                     var newScale = vecNew.Length / vec0.Length;
 

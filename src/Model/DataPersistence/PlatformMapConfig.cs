@@ -137,7 +137,7 @@ namespace BelbeRio.Model.DataPersistence
         {
             try
             {
-                string jsonStr = JsonConvert.SerializeObject(content);;
+                string jsonStr = JsonConvert.SerializeObject(content);
                 EncryptConfig.encryptAndSaveToFile(jsonStr, getConfigFilePath());
             }
             catch (Exception)

@@ -101,7 +101,7 @@ namespace BelbeRio.ViewModel.AddMapWindow
                     string crs = null;
                     // The CRS that GetMapExtents gives through crs is shown as the coordinate
                     // text.
-                    this.Extent = (Extents3d)layer.GetMapExtents(out crs);
+                    this.Extent = layer.GetMapExtents(out crs);
                     this.CoordinateText = crs;
                     
                     SetLoadComplete();
@@ -273,7 +273,7 @@ namespace BelbeRio.ViewModel.AddMapWindow
             {
                 Bitmap thisBitmap = new Bitmap(bitmap);
                 // The copy is made so the resource bitmap can be disposed right away.
-                bitmap.Dispose(); bitmap = null;
+                bitmap.Dispose();
                 thisBitmap.Save(ms, ImageFormat.Bmp);
                 thisBitmap.Dispose();
                 ms.Position = 0;
@@ -376,8 +376,6 @@ namespace BelbeRio.ViewModel.AddMapWindow
                     Messenger.Default.Send<string, BelbeRio.View.AddMapWindow>("closeOk");
                 }
             }
-
-            return;
         }
 
         private void TryWithInputKey()
@@ -419,11 +417,7 @@ namespace BelbeRio.ViewModel.AddMapWindow
         {
             // The filter is assigned again on every refresh. It reads SelectedMapType and
             // SearchText when it is evaluated.
-            PlatformMapListView.Filter = (e) =>
-            {
-                PlatformMapListData item = (PlatformMapListData)e;
-                return PlatformMapList_Filter(item);
-            };
+            PlatformMapListView.Filter = PlatformMapList_Filter;
 
             PlatformMapListView.Refresh();
 
